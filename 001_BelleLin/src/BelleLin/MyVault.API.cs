@@ -1,0 +1,371 @@
+namespace BelleLin
+{
+  /// <summary>
+  /// Each member's number, not its name, crosses the Thrift link as an i32, so the UI and the sync
+  /// engine must agree on it. New members go at the end with the next unused number, and existing
+  /// numbers are never changed or reused. This applies to every enum in this file.
+  /// </summary>
+  public enum MetricType
+  {
+    COUNT = 0,
+    TIME = 1,
+  }
+  
+  /// <summary>
+  /// A number this build does not define still casts into the enum without error, so a switch over
+  /// it falls through to its default branch.
+  /// </summary>
+  public enum PromptType
+  {
+    LOGIN = 0,
+    READONLY_EDIT_RECOVERY = 1,
+    READONLY_EDIT_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 2,
+    READONLY_MOVE_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 3,
+    READONLY_RENAME_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 4,
+    READONLY_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 5,
+    FORBIDDEN_BY_ACCESS_POLICY_MOVE_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 6,
+    FORBIDDEN_BY_ACCESS_POLICY_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 7,
+    LOGOUT_TOKEN_EXPIRED = 8,
+    ALLOWLIST_KEXT_DIALOG_SHOW_INSTRUCTIONS_TO_ALLOWLIST = 9,
+    KEXT_LOAD_FAILED = 10,
+    RESTARTING_UPDATE_FAILED = 11,
+    RESTARTING_LOGOUT_REBOOT_REQUIRED = 12,
+    UNAUTHORIZED_DEVICE = 13,
+    SESSION_STORAGE_FAILED = 14,
+    RUNAWAY_PROCESS_PROMPT = 15,
+    SYNC_CLEANUP_FOLDER_RENAME_FAILED = 16,
+    DEBUG_PROMPT = 17,
+    LOCK_FILE = 18,
+    FILE_LOCKED_BY_COLLABORATOR = 19,
+    USER_ID_CHANGED = 20,
+    USER_ID_AND_LOGIN_CHANGED = 21,
+    IGNORED_ITEM_PROMPT = 22,
+    ONE_CLICK_AUTO_RESET_NO_PRESERVED_CONTENT_PROMPT = 23,
+    ONE_CLICK_AUTO_RESET_PRESERVED_CONTENT_INFO_PROMPT = 24,
+    MOUNT_VOLUME_CHANGED_PRESERVE_UNSYNCED_CONTENT_INFO_PROMPT = 25,
+    UNSYNCED_CONTENT_PRESERVED = 26,
+    COAUTH_ONBOARDING_ON_CLOSE_FILE = 27,
+    SEND_TO_MILAREN_SIGN_FAILED = 28,
+    OPENING_DEFAULT_BROWSER_FAILED = 29,
+    LARGE_FOLDER_DELETED = 30,
+    LARGE_FOLDER_MOVED = 31,
+    CBFS_DRIVER_ON_ARM_BASED_DEVICE = 32,
+    CF_TO_CBFS_ROLLBACK = 33,
+    EXTERNAL_DRIVE_ADMIN_SETTING_DISABLED = 34,
+    ITEM_MOVED_FROM_COLLABORATED_TO_PRIVATE_FOLDER = 35,
+    ITEM_MOVED_TO_EXTERNALLY_OWNED_FOLDER = 36,
+    MOVE_AND_CHANGE_COLLABORATORS = 37,
+    MOVE_AND_TRANSFER_OWNERSHIP = 38,
+    CHANGING_MILAREN_MOUNT_VOLUME_SUCCEEDED = 39,
+    HIDE_UNHIDE_MFO_ITEM_WARNING = 40,
+    SHARE = 41,
+    SHARE_FAILED = 42,
+    CF_CLEANUP_FAILED = 43,
+    STALE_OFFICE_FILE = 44,
+    AX_CENTER_UNSUPPORTED = 45,
+    API_VERSION_BLOCKED_UPDATE_READY = 46,
+    API_VERSION_BLOCKED_MANUAL_DOWNLOAD = 47,
+    OPEN_WITH_APP_FAILED = 48,
+    LARGE_FILE_UPLOAD = 49,
+  }
+  
+  public enum NotificationType
+  {
+    NEW_PROBLEM_ITEMS = 0,
+    CANNOT_CONSTRUCT_SHARING_URL = 1,
+    CANNOT_CONSTRUCT_WEBAPP_URL = 2,
+    CONFLICT_RESOLVED = 3,
+    LOCK_UNLOCK = 4,
+    /// <summary>
+    /// PromptType.SESSION_STORAGE_FAILED is 14, so an integer cast between the two enums pairs the
+    /// wrong members.
+    /// </summary>
+    SESSION_STORAGE_FAILED = 5,
+    SHARE_LINK_COMPLETED = 6,
+    READONLY_FAILURE = 7,
+    FS_OPEN_FOLDER_FAILED = 8,
+    CREATE_BOXNOTE_FAILED = 9,
+    CREATE_BOXCANVAS_FAILED = 10,
+    CANNOT_OPEN_OFFLINE = 11,
+    CANNOT_OPEN_FOLDER_OFFLINE = 12,
+    GENERIC_DOWNLOAD_FAILED_REACHED_HD_CAP = 13,
+    SPECIFIC_DOWNLOAD_FAILED_REACHED_HD_CAP = 14,
+    FORBIDDEN_BY_ACCESS_POLICY = 15,
+    MAC_PACKAGE_UPLOAD_PROBLEM_ITEMS = 16,
+    LEGACY_FUSE_PACKAGE_UPLOAD_PROBLEM_ITEMS = 17,
+    CANNOT_RETRY_PROBLEM_ITEMS_OFFLINE = 18,
+    CANNOT_ACCESS_INSUFFICIENT_PERMISSION = 19,
+    SEARCH_IN_FOLDER_FAILED = 20,
+    UPLOAD_FAILED_TOO_LARGE = 21,
+    UPLOAD_FAILED_QUOTA_EXCEEDED = 22,
+    GSUITE_RENAME_FORBIDDEN = 23,
+    REFRESH_COMPLETED = 24,
+    UNSUPPORTED_RENAME_FORBIDDEN = 25,
+    UNCACHED_FILES_IN_FOLDER = 26,
+    INFORMATION_BARRIER_POLICY = 27,
+    MARK_FOR_OFFLINE_NOT_ENABLED = 28,
+    MARK_FOR_OFFLINE_NOT_ENABLED_MULTI_ITEM = 29,
+    MAC_UPDATE_SUCCESS = 30,
+    MAC_UPDATE_SUCCESS_AND_SHOW_FTUX = 31,
+    FPE_SILENT_UPDATE_PENDING = 32,
+    LOGS_SENT = 33,
+    SEND_TO_MILAREN_SIGN_INITIATED = 34,
+    NEW_UPLOAD_PROBLEM_ITEMS = 35,
+    HIDE_ITEM_IN_PROGRESS = 36,
+    HIDE_ITEM_COMPLETED = 37,
+    HIDE_ITEM_FAILED = 38,
+    HIDE_ITEM_FAILED_CONTEXT_MENU = 39,
+    HIDE_ITEM_FAILED_PROBLEM_ITEM = 40,
+    HIDE_ITEM_MULTIPLE_FAILED_PROBLEM_ITEMS = 41,
+    UNHIDE_ITEM_FAILED = 42,
+    CONFLICT_WITH_HIDDEN_ITEM_RESOLVED = 43,
+    COLLABORATED_SUBFOLDER_OWNERSHIP_CHANGE = 44,
+    ASK_MILAREN_AI_PROBLEM_ITEMS = 45,
+    HIDE_UNHIDE_FEATURE_REMINDER = 46,
+    FS_OPEN_FOLDERS_FAILED_AGGREGATE = 47,
+    LOGIN_COMPLETE = 48,
+  }
+  
+  public enum OpenUrlActionType
+  {
+    EXTERNAL_BROWSER_LOGIN = 0,
+    GENERIC = 1,
+  }
+  
+  /// <summary>
+  /// NONE (0) is what an unset field reads as, while UNKNOWN (34) is a separate, reported reason.
+  /// Several names also appear in PromptType with different numbers, for example
+  /// READONLY_MOVE_RECOVERY_FAILURE_OPEN_FILE_HANDLE is 2 here and 3 there. Map between the two by
+  /// name, never by casting the integer.
+  /// </summary>
+  public enum ProblemItemReason
+  {
+    NONE = 0,
+    PERMISSION_ERROR_CANNOT_MOVE_ITEM = 1,
+    READONLY_MOVE_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 2,
+    READONLY_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 3,
+    PERMISSION_ERROR_CANNOT_RENAME_ITEM = 4,
+    READONLY_RENAME_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 5,
+    READONLY_EDIT_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 6,
+    PERMISSION_ERROR_CANNOT_UPLOAD_ITEM = 7,
+    ACCESS_EXCEPTION_EKM = 8,
+    CANNOT_MAKE_COLLABORATED_SUBFOLDER_PRIVATE = 9,
+    CANNOT_MAKE_COLLABORATED_SUBFOLDER_PRIVATE_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 10,
+    DEPENDENCY_FAILED = 11,
+    ITEM_DELETED = 12,
+    ITEM_LOCKED = 13,
+    ITEM_LOCKED_LOCALLY = 14,
+    ITEM_LOCKED_AGAINST_DOWNLOADS = 15,
+    ITEM_NAME_IN_USE = 16,
+    FOLDER_NOT_EMPTY = 17,
+    LEGACY_PACKAGE_DOWNLOAD_DISABLED = 18,
+    NETWORK_ERROR = 19,
+    PACKAGE_DOWNLOAD_DISABLED = 20,
+    PACKAGE_UPLOAD_DISABLED = 21,
+    LEGACY_FUSE_PACKAGE_NEEDS_CONVERSION = 22,
+    PARENT_ITEM_DELETED = 23,
+    TREE_LOOP_ERROR = 24,
+    TREE_LOOP_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 25,
+    PERMISSION_ERROR = 26,
+    QUOTA_EXCEEDED = 27,
+    QUOTA_EXCEEDED_FOR_FREE_USER = 28,
+    RETRY_AFTER = 29,
+    TOO_LARGE = 30,
+    TOO_LARGE_FOR_FREE_USER = 31,
+    TRANSITION_FOLDER_TO_PACKAGE_NOT_ALLOWED = 32,
+    TRANSITION_PACKAGE_TO_FOLDER_NOT_ALLOWED = 33,
+    UNKNOWN = 34,
+    UNSUPPORTED_NAME = 35,
+    UNSUPPORTED_TYPE = 36,
+    WEB_ONLY_DOCUMENT = 37,
+    ITEM_NOT_READY = 38,
+    VERSION_MISMATCH_AFTER_LOCAL_EDIT_OF_LOCKED_FILE = 39,
+    DOWNLOAD_ERROR_UNKNOWN = 40,
+    HD_CAP_REACHED = 41,
+    PERMISSION_ERROR_EXCLUSIVE_FILE_HANDLE = 42,
+    CONNECTION_ERROR = 43,
+    OFFLINE = 44,
+    TIMEOUT = 45,
+    UNEXPECTED_SIZE = 46,
+    PERMISSION_ERROR_FORBIDDEN_BY_SHIELD_CLASSIFICATION_POLICY = 47,
+    PERMISSION_ERROR_FORBIDDEN_BY_SHIELD_MALICIOUS_CONTENT_POLICY = 48,
+    PERMISSION_ERROR_FORBIDDEN_BY_UNKNOWN_POLICY = 49,
+    SHIELD_CLASSIFICATION_POLICY_MOVE_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 50,
+    SHIELD_CLASSIFICATION_POLICY_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 51,
+    SHIELD_MALICIOUS_POLICY_MOVE_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 52,
+    SHIELD_MALICIOUS_POLICY_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 53,
+    UNKNOWN_POLICY_MOVE_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 54,
+    UNKNOWN_POLICY_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 55,
+    COPY_FORBIDDEN_BY_SHIELD_CLASSIFICATION_POLICY = 56,
+    COPY_FORBIDDEN_BY_SHIELD_MALICIOUS_POLICY = 57,
+    COPY_FORBIDDEN_BY_UNKNOWN_POLICY = 58,
+    GSUITE_LOCAL_CREATE_EDIT_FORBIDDEN = 59,
+    UNSUPPORTED_ITEM_LOCAL_CREATE_EDIT_FORBIDDEN = 60,
+    INFORMATION_BARRIER_POLICY = 61,
+    INFORMATION_BARRIER_POLICY_CANNOT_UPLOAD_ITEM = 62,
+    INFORMATION_BARRIER_POLICY_CANNOT_COPY_ITEM = 63,
+    INFORMATION_BARRIER_POLICY_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 64,
+    GSUITE_LOCAL_RENAME_FORBIDDEN = 65,
+    UNSUPPORTED_ITEM_LOCAL_RENAME_FORBIDDEN = 66,
+    USER_CONSENT_REQUIRED_TO_DELETE_ITEM = 67,
+    USER_CONSENT_REQUIRED_TO_MOVE_ITEM = 68,
+    MOVE_LARGE_FOLDER_REJECTION_FAILED_OPEN_FILE_HANDLE = 69,
+    MOVE_LARGE_FOLDER_REJECTION_FAILED_SOURCE_PARENT_DELETED = 70,
+    MOVE_LARGE_FOLDER_REJECTION_FAILED = 71,
+    MOVE_REJECTION_FAILED_OPEN_FILE_HANDLE = 72,
+    MOVE_REJECTION_FAILED_SOURCE_PARENT_DELETED = 73,
+    MOVE_REJECTION_FAILED = 74,
+    FOLDER_REDIRECTION_REMOTE_OP_DENIED = 75,
+    USER_CONSENT_REQUIRED_TO_UPLOAD_LARGE_FILE = 76,
+    LARGE_FILE_UPLOAD_DECLINED = 77,
+  }
+  
+  /// <summary>
+  /// SUCCESS is 0, so a result that was never assigned reads as success.
+  /// </summary>
+  public enum MilarenItemRequestReturnCode
+  {
+    SUCCESS = 0,
+    ERR_OFFLINE = 1,
+    /// <summary>
+    /// ERR_TIMEOUT is 2 here, 3 in EnsureItemFetchReturnCode and 5 in FolderChildrenReturnCode. The
+    /// three return-code enums are not interchangeable by value.
+    /// </summary>
+    ERR_TIMEOUT = 2,
+    ERR_OTHER = 3,
+  }
+  
+  /// <summary>
+  /// Unlike MilarenItemRequestReturnCode, this enum has ERR_INVALID_ID, ERR_WEB_ONLY_DOCUMENT and
+  /// ERR_BAD_NAME, so ERR_OTHER moves to 6.
+  /// </summary>
+  public enum EnsureItemFetchReturnCode
+  {
+    SUCCESS = 0,
+    ERR_OFFLINE = 1,
+    ERR_INVALID_ID = 2,
+    ERR_TIMEOUT = 3,
+    ERR_WEB_ONLY_DOCUMENT = 4,
+    ERR_BAD_NAME = 5,
+    ERR_OTHER = 6,
+  }
+  
+  public enum FileSystem
+  {
+    LOCAL = 0,
+    MILAREN = 1,
+  }
+  
+  public enum FolderChildrenReturnCode
+  {
+    SUCCESS = 0,
+    ERR_OFFLINE = 1,
+    ERR_OTHER = 2,
+    ITEM_DELETED = 3,
+    ITEM_NOT_FOUND = 4,
+    ERR_TIMEOUT = 5,
+    FOLDER_NOT_FETCHED = 6,
+  }
+  
+  /// <summary>
+  /// MIXED sits between the other two values in number only. No ordering rule is implied by it.
+  /// </summary>
+  public enum HiddenState
+  {
+    UNHIDDEN = 0,
+    MIXED = 1,
+    HIDDEN = 2,
+  }
+  
+  public enum ItemInfoErrorCode
+  {
+    NONE = 0,
+    INVALID_ITEM = 1,
+  }
+  
+  /// <summary>
+  /// The default value 0 is FILE, so an unset type reads as a file.
+  /// </summary>
+  public enum ItemType
+  {
+    FILE = 0,
+    FOLDER = 1,
+    LEGACY_FUSE_PACKAGE = 2,
+    MAC_PACKAGE = 3,
+  }
+  
+  public enum KnownFolderSyncErrorCode
+  {
+    NONE = 0,
+    MIGRATION_INTERRUPTED = 1,
+    CLAIM_FAILED = 2,
+    FOLDER_CREATION_FAILED = 3,
+    POLLING_TIMEOUT = 4,
+  }
+  
+  /// <summary>
+  /// There is no "none" member, so a zero value always reads as EXTERNAL_DRIVE. Only read this when
+  /// the state is UNAVAILABLE.
+  /// </summary>
+  public enum KnownFolderSyncUnavailableReason
+  {
+    EXTERNAL_DRIVE = 0,
+  }
+
+  /// <summary>
+  /// The default value 0 reads as UNAVAILABLE.
+  /// </summary>
+  public enum KnownFolderSyncState
+  {
+    UNAVAILABLE = 0,
+    AVAILABLE = 1,
+    MIGRATING = 2,
+    REDIRECTED = 3,
+    ERROR = 4,
+  }
+
+  /// <summary>
+  /// Enum to track CoAuth setup method.
+  /// </summary>
+  public enum CoAuthOnboardingSetupMethod
+  {
+    /// <summary>
+    /// Auto provisioning with deep link to office app.
+    /// </summary>
+    AUTO_PROVISIONING_WITH_DEEP_LINK_TO_OFFICE_APPLICATION = 0,
+    /// <summary>
+    /// Wait for user to open office file
+    /// </summary>
+    AUTO_PROVISIONING_WITH_MANUAL_FOLLOW_UP_REQUIRED = 1,
+    /// <summary>
+    /// None
+    /// </summary>
+    NONE = 2,
+  }
+  
+  public enum ApplicationStatus
+  {
+    IDLE = 0,
+    BUSY = 1,
+  }
+  
+  /// <summary>
+  /// LOGGED_IN is 0, so a status that was never set reads as logged in, not logged out.
+  /// </summary>
+  public enum LoginStatus
+  {
+    LOGGED_IN = 0,
+    LOGGED_OUT = 1,
+  }
+  
+  /// <summary>
+  /// The default value 0 reads as a plain QUIT.
+  /// </summary>
+  public enum QuitReason
+  {
+    QUIT = 0,
+    LOGOUT = 1,
+    PRESERVE_AND_LOGOUT = 2,
+    RESTART = 3,
+  }
+}

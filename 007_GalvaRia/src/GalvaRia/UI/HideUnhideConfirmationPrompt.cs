@@ -1,0 +1,87 @@
+using GalvaRia.UI;
+using GalvaRia.Properties;
+using Shared.UI;
+
+namespace GalvaRia.UI
+{
+	public class HideUnhideConfirmationPrompt
+	{
+		private static PromptDlg confirmationPromptDlg;
+
+		/// <summary>
+		/// Closes whichever prompt was shown most recently; earlier ones are no longer referenced.
+		/// </summary>
+		public static void CloseHideUnhideConfirmationPrompt()
+		{
+			confirmationPromptDlg?.Close();
+		}
+
+		/// <summary>
+		/// Returns true when the user keeps Cancel, the default button, and false when closing
+		/// without applying.
+		/// </summary>
+		public static bool ShowCancelConfirmationPrompt()
+		{
+			string title = Resources.CompanyName;
+			string message = Resources.HideUnhideCancelConfirmationPromptMessage;
+			string header = Resources.HideUnhideCancelConfirmationPromptHeader;
+			string defaultButtonText = Resources.CancelButton;
+			string alternateButtonText = Resources.CloseWithoutApplyingButton;
+
+			confirmationPromptDlg = new PromptDlg(message, title, header, defaultButtonText: defaultButtonText, alternateButtonText: alternateButtonText);
+			confirmationPromptDlg.ShowDialog();
+
+			// Any outcome other than the default button, including dismissing the window, counts
+			// as not cancelling.
+			return confirmationPromptDlg.Result.ButtonClicked == PromptDlg.PromptResult.Button.DefaultButton;
+		}
+
+		public static bool ShowApplyConfirmationPrompt(int hideCount, int unhideCount, int mfoCount)
+		{
+			string header = GetHeaderTextForApplyPrompt(hideCount, unhideCount);
+			string title = Resources.CompanyName;
+			string message = GetMessageTextForApplyPrompt(hideCount, unhideCount, mfoCount);
+			string defaultButtonText = Resources.CancelButton;
+			string alternateButtonText = Resources.ApplyChangesButton;
+
+			confirmationPromptDlg = new PromptDlg(message, title, header, defaultButtonText: defaultButtonText, alternateButtonText: alternateButtonText);
+			confirmationPromptDlg.ShowDialog();
+
+			// True means the user chose Cancel; the caller should apply changes only when this
+			// returns false.
+			return confirmationPromptDlg.Result.ButtonClicked == PromptDlg.PromptResult.Button.DefaultButton;
+		}
+
+		public static string GetMessageTextForApplyPrompt(int hideCount, int unhideCount, int mfoCount)
+		{
+			// At 20 or more combined items the longer message is used, e.g. 12 hidden plus 8
+			// unhidden.
+			string message = (hideCount + unhideCount) >= 20 ? Resources.HideUnhideApplyConfirmationPromptMessageManyItems : Resources.HideUnhideApplyConfirmationPromptMessage;
+
+			if (mfoCount > 0)
+			{
+				message += "\n\n";
+				// The extra paragraph is added only when some items are affected, with singular
+				// wording for exactly one.
+				message += mfoCount == 1 ? Resources.HideUnhideOneMFOItemMessage
+										 : Resources.HideUnhideMultipleMFOItemsMessage;
+			}
+
+			return message;
+		}
+
+		public static string GetHeaderTextForApplyPrompt(int hideCount, int unhideCount)
+		{
+			// Singular resources cover counts of exactly one; 0 and 0 fall through to the final
+			// case and format both counts as zero.
+			if (hideCount == 0 && unhideCount == 1) return Resources.UnhideOneItem;
+			else if (hideCount == 0 && unhideCount > 1) return StringUtils.SafeFormat(Resources.UnhideItems, unhideCount);
+			else if (hideCount == 1 && unhideCount == 0) return Resources.HideOneItem;
+			else if (hideCount > 1 && unhideCount == 0) return StringUtils.SafeFormat(Resources.HideItems, hideCount);
+			else if (hideCount == 1 && unhideCount == 1) return Resources.HideOneItemUnhideOneItem;
+			else if (hideCount == 1 && unhideCount > 1) return StringUtils.SafeFormat(Resources.HideOneItemUnhideItems, unhideCount);
+			else if (hideCount > 1 && unhideCount == 1) return StringUtils.SafeFormat(Resources.HideItemsUnhideOneItem, hideCount);
+			else return StringUtils.SafeFormat(Resources.HideItemsUnhideItems, hideCount, unhideCount);
+		}
+	}
+}

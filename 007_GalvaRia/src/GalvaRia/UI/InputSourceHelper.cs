@@ -1,0 +1,17 @@
+using System;
+using System.Windows.Controls;
+
+namespace GalvaRia.UI
+{
+    internal static class InputSourceHelper
+    {
+        /// <summary>
+        /// Parses the object's text as an InputSource member name; a null argument or an unknown
+        /// name throws.
+        /// </summary>
+        internal static InputSource Convert(object o)
+        {
+            return (InputSource)Enum.Parse(typeof(InputSource), o.ToString());
+        }
+    }
+}
