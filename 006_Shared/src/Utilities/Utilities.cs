@@ -16,16 +16,16 @@ namespace Utilities
     {
         internal class Options
         {
-            [Option("update-failed", Required = false, DefaultValue = false, HelpText = "True if we're being launched after an update failure")]
+            [Option("update-failed", Required = false, Default = false, HelpText = "True if we're being launched after an update failure")]
             public bool UpdateFailed { get; set; }
 
-            [Option("product-name", Required = false, DefaultValue = "Milaren", HelpText = "Override for the product name")]
+            [Option("product-name", Required = false, Default = "Milaren", HelpText = "Override for the product name")]
             public string ProductName { get; set; }
 
-            [Option("named-pipe-suffix", Required = false, DefaultValue = "", HelpText = "Additional named pipe suffix")]
+            [Option("named-pipe-suffix", Required = false, Default = "", HelpText = "Additional named pipe suffix")]
             public string NamedPipeSuffix { get; set; }
 
-            [Option("max-log-files", Required = false, DefaultValue = 20, HelpText = "Custom number of log files to be kept")]
+            [Option("max-log-files", Required = false, Default = 20, HelpText = "Custom number of log files to be kept")]
             public int MaxLogFiles { get; set; }
             [Option("enable-xplatform-debug-mode", Required = false, HelpText = "Enable x-platform debug mode and optionally specify the port for the localhost debug server (default: 8204)")]
             public string XPlatformDebugModePortRaw { get; set; }
@@ -38,6 +38,17 @@ namespace Utilities
         internal const string DefaultProductName = "Milaren";
         internal const string LogsFolderName = "logs";
         internal const string DataFolderName = "data";
+
+        /// <summary>
+        /// Unknown arguments are skipped. Any other parse error leaves every option at its Default.
+        /// </summary>
+        private static Options ParseOptions(string[] args)
+        {
+            var parser = new CommandLine.Parser(settings => settings.IgnoreUnknownArguments = true);
+            var result = parser.ParseArguments<Options>(args) as Parsed<Options>
+                ?? (Parsed<Options>)parser.ParseArguments<Options>(new string[0]);
+            return result.Value;
+        }
 
         public static string GetAppDataFolder()
         {
@@ -59,17 +70,13 @@ namespace Utilities
         }
         public static bool UpdateFailed()
         {
-            var parser = new CommandLine.Parser();
-            var opts = new Options();
-            parser.ParseArguments(Environment.GetCommandLineArgs(), opts);
+            var opts = ParseOptions(Environment.GetCommandLineArgs());
             return opts.UpdateFailed;
         }
 
         public static string GetAppName()
         {
-            var parser = new CommandLine.Parser();
-            var opts = new Options();
-            parser.ParseArguments(Environment.GetCommandLineArgs(), opts);
+            var opts = ParseOptions(Environment.GetCommandLineArgs());
             var productName = opts.ProductName;
             // Dots are rejected along with characters that are invalid in file names. An accepted
             // name is therefore a single plain segment when it goes into Path.Combine or a pipe
@@ -87,9 +94,7 @@ namespace Utilities
 
         public static string GetNamedPipeSuffix()
         {
-            var parser = new CommandLine.Parser();
-            var opts = new Options();
-            parser.ParseArguments(Environment.GetCommandLineArgs(), opts);
+            var opts = ParseOptions(Environment.GetCommandLineArgs());
             return opts.NamedPipeSuffix;
         }
 
@@ -129,9 +134,7 @@ namespace Utilities
 
         public static int MaxLogFiles()
         {
-            var parser = new CommandLine.Parser();
-            var opts = new Options();
-            parser.ParseArguments(Environment.GetCommandLineArgs(), opts);
+            var opts = ParseOptions(Environment.GetCommandLineArgs());
             // The value is not range-checked here.
             return opts.MaxLogFiles;
         }
@@ -143,10 +146,8 @@ namespace Utilities
         /// </summary>
         public static string GetXPlatformDebugModeAddress()
         {
-            var parser = new CommandLine.Parser();
-            var opts = new Options();
             var args = Environment.GetCommandLineArgs();
-            parser.ParseArguments(args, opts);
+            var opts = ParseOptions(args);
 
             // args[0] is the executable path, so the search skips it. Only the exact flag token
             // counts, case-insensitively. A combined form such as flag=9000 does not enable the
