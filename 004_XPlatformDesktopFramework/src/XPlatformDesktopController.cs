@@ -180,7 +180,7 @@ namespace XPlatformDesktopFramework
             DesktopIpcCall message;
             try
             {
-                message = this.ParseCall(e.WebMessageAsJson);
+                message = DesktopIpcCall.Parse(e.WebMessageAsJson, logTag);
             }
             catch (Exception ex)
             {
@@ -234,56 +234,6 @@ namespace XPlatformDesktopFramework
 
             string responseJson = JsonSerializer.Serialize(payload, JsonSerializerSettings.Options);
             this.webView.CoreWebView2.PostWebMessageAsJson(responseJson);
-        }
-
-        private DesktopIpcCall ParseCall(string json)
-        {
-            Dictionary<string, JsonElement> payload;
-            try
-            {
-                // A JSON array or scalar makes this throw, and the message is dropped with a log
-                // entry.
-                payload = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(json, JsonSerializerSettings.Options);
-            }
-            catch (Exception ex)
-            {
-                XPlatformDesktopLogger.Error($"Failed to parse IPC payload: {ex}", logTag);
-                return null;
-            }
-            if (payload == null)
-            {
-                XPlatformDesktopLogger.Error("Failed to parse IPC payload", logTag);
-                return null;
-            }
-
-            if (!payload.TryGetValue("functionName", out JsonElement functionNameElement) ||
-                functionNameElement.ValueKind != JsonValueKind.String ||
-                string.IsNullOrWhiteSpace(functionNameElement.GetString()))
-            {
-                XPlatformDesktopLogger.Error("Failed to get function name from payload", logTag);
-                return null;
-            }
-
-            string functionName = functionNameElement.GetString();
-
-            // Args are only taken when they are a json object
-            string argsJson = null;
-            // Args that are arrays, strings or numbers are dropped and passed on as null.
-            if (payload.TryGetValue("args", out JsonElement argsElement) &&
-                argsElement.ValueKind == JsonValueKind.Object)
-            {
-                argsJson = argsElement.GetRawText();
-            }
-
-            string messageId = null;
-            // A numeric id is ignored, which makes the call one-way.
-            if (payload.TryGetValue("id", out JsonElement idElement) &&
-                idElement.ValueKind == JsonValueKind.String)
-            {
-                messageId = idElement.GetString();
-            }
-
-            return new DesktopIpcCall(functionName, argsJson, messageId);
         }
 
         public void Dispose()

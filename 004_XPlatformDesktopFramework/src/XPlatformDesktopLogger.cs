@@ -51,6 +51,22 @@ namespace XPlatformDesktopFramework
             }
         }
 
+        // Writes a message whose severity the page names: "debug", "info", "warn" or "warning",
+        // "error", in any case. Any other severity is logged as Info rather than dropped.
+        public static void LogBySeverity(string severity, string message, string tag = null, [CallerFilePath] string file = null, [CallerLineNumber] int line = 0, [CallerMemberName] string function = null)
+        {
+            XPlatformDesktopLogLevel level;
+            switch (severity?.ToLowerInvariant())
+            {
+                case "debug": level = XPlatformDesktopLogLevel.Debug; break;
+                case "warn":
+                case "warning": level = XPlatformDesktopLogLevel.Warning; break;
+                case "error": level = XPlatformDesktopLogLevel.Error; break;
+                default: level = XPlatformDesktopLogLevel.Info; break;
+            }
+            Log(level, message, tag, file, line, function);
+        }
+
         // Writes a low-verbosity debug diagnostic.
         public static void Debug(string message, string tag = null, [CallerFilePath] string file = null, [CallerLineNumber] int line = 0, [CallerMemberName] string function = null)
             => Log(XPlatformDesktopLogLevel.Debug, message, tag, file, line, function);

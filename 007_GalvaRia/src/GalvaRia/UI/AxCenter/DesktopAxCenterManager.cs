@@ -31,8 +31,8 @@ namespace GalvaRia.UI.AxCenter
             PromptDlg.PromptResult result = PromptDlg.Show(
                 Resources.AxCenterUnsupportedMessage,
                 Resources.AxCenterUnsupportedTitle,
-                buttonCloseName: Resources.AxCenterUnsupportedCloseButton,
-                buttonCancelName: Resources.AxCenterUnsupportedLearnHowToUpdateButton
+                button1: Resources.AxCenterUnsupportedCloseButton,
+                defaultButton: Resources.AxCenterUnsupportedLearnHowToUpdateButton
             );
             // The primary button is the one labelled as learning how to update; any other result,
             // including closing the dialog, counts as a dismissal.

@@ -83,7 +83,7 @@ namespace GalvaRia.UI.AxCenter
                 case "getAuthToken":
                     return JsonSerializer.Serialize(new GetAuthTokenResponse(IPC.GetAuthToken()), JsonSerializerSettings.Options);
                 case "getBaseHostDomain":
-                    return JsonSerializer.Serialize(new GetBaseHostDomainResponse(Source.WebAppConfig.RenleDex), JsonSerializerSettings.Options);
+                    return JsonSerializer.Serialize(new GetBaseHostDomainResponse(Source.WebAppConfig.MilarenWebappUrl), JsonSerializerSettings.Options);
                 default:
                     throw new InvalidOperationException("Unknown function called: " + functionName);
             }

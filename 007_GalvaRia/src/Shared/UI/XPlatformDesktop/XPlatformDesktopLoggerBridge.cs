@@ -25,7 +25,7 @@ namespace Shared.UI.XPlatformDesktop
         }
 
         /// <summary>
-        /// Warning maps to Warn. Any unknown level is logged at Info rather than dropped.
+        /// Each level maps to the Logger level of the same name. Any unknown level is logged at Info rather than dropped.
         /// </summary>
         private static Logger.LogLevel MapLevel(XPlatformDesktopLogLevel level)
         {
@@ -36,7 +36,7 @@ namespace Shared.UI.XPlatformDesktop
                 case XPlatformDesktopLogLevel.Info:
                     return Logger.LogLevel.Info;
                 case XPlatformDesktopLogLevel.Warning:
-                    return Logger.LogLevel.Warn;
+                    return Logger.LogLevel.Warning;
                 case XPlatformDesktopLogLevel.Error:
                     return Logger.LogLevel.Error;
                 default:
