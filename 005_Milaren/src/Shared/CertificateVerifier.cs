@@ -1,6 +1,5 @@
 namespace Shared
 {
-    using Logging;
     using Native.WinTrust;
     using System;
     using System.IO;

@@ -1,7 +1,6 @@
 using System;
 
 using Shared.Native.AdvAPI32;
-using Shared.Native.Kernel32;
 
 namespace Milaren.Updater
 {
@@ -31,7 +30,7 @@ namespace Milaren.Updater
                         // get process pseudo handle - no need to close...
                         Logger.Info("GetCurrentProcess");
 
-                        IntPtr hProcess = NativeMethods.GetCurrentProcess();
+                        IntPtr hProcess = Shared.Native.Kernel32.NativeMethods.GetCurrentProcess();
 
                         Logger.Info("GetCurrentProcess returned {0}", hProcess);
 
@@ -93,7 +92,7 @@ namespace Milaren.Updater
                         {
                             Logger.Info("Closing token handle {0}", hToken);
 
-                            NativeMethods.CloseHandle(hToken);
+                            Shared.Native.Kernel32.NativeMethods.CloseHandle(hToken);
                         }
                     }
                 }

@@ -2,7 +2,7 @@ using System;
 using System.Net;
 using System.Security.Principal;
 using Shared;
-using Shared.Native.WinHTTP;
+using static Shared.Native.WinHTTP;
 
 namespace Milaren.Desktop.UpdateService.Utilities.Net
 {

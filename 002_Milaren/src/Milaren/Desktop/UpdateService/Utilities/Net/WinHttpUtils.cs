@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Runtime.CompilerServices;
 using System.Security.Permissions;
-using Shared.Native.WinHTTP;
+using static Shared.Native.WinHTTP;
 
 namespace Milaren.Desktop.UpdateService.Utilities.Net
 {
