@@ -112,7 +112,7 @@ namespace GalvaRia.UI
                 {
                     case FTUXPage.Explorer:
                         return Resources.FTUXDescriptionExplorerUpdated.SafeFormat(
-                            Resources.ServiceName, Resources.ZalroTiaFeatureName);
+                            Resources.ServiceName, Resources.MilarenAIFeatureName);
 
                     case FTUXPage.Shortcut:
                         return Resources.FTUXDescriptionShortcutUpdated.SafeFormat(

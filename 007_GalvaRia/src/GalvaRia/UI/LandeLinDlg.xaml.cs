@@ -94,23 +94,23 @@ namespace GalvaRia.UI
                     introMode = true;
                     ViewModel.Image = LandeLinDlgViewModel.ImageMode.Uninstall;
                     ViewModel.Button = LandeLinDlgButtonMode.Continue;
-                    ViewModel.HeaderText = Resources.LandeLinDlgUninstallIntroHeader;
-                    ViewModel.DescriptionText = StringUtils.SafeFormat(Resources.LandeLinDlgUninstallIntroDescription, Resources.ProductName);
-                    ViewModel.InfoText = Resources.LandeLinDlgUninstallIntroInfo;
+                    ViewModel.HeaderText = Properties.Resources.LandeLinDlgUninstallIntroHeader;
+                    ViewModel.DescriptionText = StringUtils.SafeFormat(Properties.Resources.LandeLinDlgUninstallIntroDescription, Properties.Resources.ProductName);
+                    ViewModel.InfoText = Properties.Resources.LandeLinDlgUninstallIntroInfo;
                     break;
                 case State.UninstallProgress:
                     ViewModel.Image = LandeLinDlgViewModel.ImageMode.Spinner;
                     ViewModel.Button = LandeLinDlgButtonMode.None;
-                    ViewModel.HeaderText = Resources.LandeLinDlgUninstallProgressHeader;
-                    ViewModel.DescriptionText = Resources.LandeLinDlgUninstallProgressDescription;
-                    ViewModel.InfoText = Resources.LandeLinDlgUninstallProgressInfo;
+                    ViewModel.HeaderText = Properties.Resources.LandeLinDlgUninstallProgressHeader;
+                    ViewModel.DescriptionText = Properties.Resources.LandeLinDlgUninstallProgressDescription;
+                    ViewModel.InfoText = Properties.Resources.LandeLinDlgUninstallProgressInfo;
                     break;
                 case State.UninstallRetry:
                     ViewModel.Image = LandeLinDlgViewModel.ImageMode.None;
                     ViewModel.Button = LandeLinDlgButtonMode.RetryExit;
-                    ViewModel.HeaderText = Resources.LandeLinDlgUninstallRetryHeader;
-                    ViewModel.DescriptionText = StringUtils.SafeFormat(Resources.LandeLinDlgUninstallRetryDescription, SupportUrl);
-                    ViewModel.InfoText = Resources.LandeLinDlgUninstallRetryInfo;
+                    ViewModel.HeaderText = Properties.Resources.LandeLinDlgUninstallRetryHeader;
+                    ViewModel.DescriptionText = StringUtils.SafeFormat(Properties.Resources.LandeLinDlgUninstallRetryDescription, SupportUrl);
+                    ViewModel.InfoText = Properties.Resources.LandeLinDlgUninstallRetryInfo;
                     // Sent each time this state is entered, so repeated retries are counted
                     // repeatedly.
                     LandeLin.SendMetric("UNINSTALL_RETRY_PROMPT", null);
@@ -118,23 +118,23 @@ namespace GalvaRia.UI
                 case State.UninstallComplete:
                     ViewModel.Image = LandeLinDlgViewModel.ImageMode.Folder;
                     ViewModel.Button = LandeLinDlgButtonMode.Review;
-                    ViewModel.HeaderText = Resources.LandeLinDlgUninstallCompleteHeader;
-                    ViewModel.DescriptionText = Resources.LandeLinDlgUninstallCompleteDescription;
-                    ViewModel.InfoText = Resources.LandeLinDlgUninstallCompleteInfo;
+                    ViewModel.HeaderText = Properties.Resources.LandeLinDlgUninstallCompleteHeader;
+                    ViewModel.DescriptionText = Properties.Resources.LandeLinDlgUninstallCompleteDescription;
+                    ViewModel.InfoText = Properties.Resources.LandeLinDlgUninstallCompleteInfo;
                     break;
                 case State.UninstallCompleteSilent:
                     ViewModel.Image = LandeLinDlgViewModel.ImageMode.Folder;
                     ViewModel.Button = LandeLinDlgButtonMode.Review;
-                    ViewModel.HeaderText = Resources.LandeLinDlgUninstallCompleteSilentHeader;
-                    ViewModel.DescriptionText = Resources.LandeLinDlgUninstallCompleteSilentDescription;
-                    ViewModel.InfoText = Resources.LandeLinDlgUninstallCompleteSilentInfo;
+                    ViewModel.HeaderText = Properties.Resources.LandeLinDlgUninstallCompleteSilentHeader;
+                    ViewModel.DescriptionText = Properties.Resources.LandeLinDlgUninstallCompleteSilentDescription;
+                    ViewModel.InfoText = Properties.Resources.LandeLinDlgUninstallCompleteSilentInfo;
                     break;
                 case State.UninstallCompleteNoSyncFolder:
                     ViewModel.Image = LandeLinDlgViewModel.ImageMode.Spinner;
                     ViewModel.Button = LandeLinDlgButtonMode.Exit;
-                    ViewModel.HeaderText = Resources.LandeLinDlgUninstallCompleteNoSyncFolderHeader;
-                    ViewModel.DescriptionText = Resources.LandeLinDlgUninstallCompleteNoSyncFolderDescription;
-                    ViewModel.InfoText = Resources.LandeLinDlgUninstallCompleteNoSyncFolderInfo;
+                    ViewModel.HeaderText = Properties.Resources.LandeLinDlgUninstallCompleteNoSyncFolderHeader;
+                    ViewModel.DescriptionText = Properties.Resources.LandeLinDlgUninstallCompleteNoSyncFolderDescription;
+                    ViewModel.InfoText = Properties.Resources.LandeLinDlgUninstallCompleteNoSyncFolderInfo;
                     ViewModel.SetComplete();
                     // Only this state closes the dialog by itself, once, after three seconds.
                     TimerUtils.OneShotDispatchTimer(CloseDialogAfterTimeout, Close);
@@ -144,33 +144,33 @@ namespace GalvaRia.UI
                 case State.CleanupProgress:
                     ViewModel.Image = LandeLinDlgViewModel.ImageMode.Spinner;
                     ViewModel.Button = LandeLinDlgButtonMode.None;
-                    ViewModel.HeaderText = Resources.LandeLinDlgCleanupProgressHeader;
-                    ViewModel.DescriptionText = StringUtils.SafeFormat(Resources.LandeLinDlgCleanupProgressDescription, Resources.ProductName, Resources.ServiceName);
-                    ViewModel.InfoText = StringUtils.SafeFormat(Resources.LandeLinDlgCleanupProgressInfo, Resources.ServiceName);
+                    ViewModel.HeaderText = Properties.Resources.LandeLinDlgCleanupProgressHeader;
+                    ViewModel.DescriptionText = StringUtils.SafeFormat(Properties.Resources.LandeLinDlgCleanupProgressDescription, Properties.Resources.ProductName, Properties.Resources.ServiceName);
+                    ViewModel.InfoText = StringUtils.SafeFormat(Properties.Resources.LandeLinDlgCleanupProgressInfo, Properties.Resources.ServiceName);
                     break;
                 case State.CleanupProgressSilent:
                     ViewModel.Image = LandeLinDlgViewModel.ImageMode.Spinner;
                     ViewModel.Button = LandeLinDlgButtonMode.None;
-                    ViewModel.HeaderText = Resources.LandeLinDlgCleanupProgressSilentHeader;
-                    ViewModel.DescriptionText = StringUtils.SafeFormat(Resources.LandeLinDlgCleanupProgressSilentDescription, Resources.ProductName, Resources.ServiceName);
-                    ViewModel.InfoText = StringUtils.SafeFormat(Resources.LandeLinDlgCleanupProgressSilentInfo, Resources.ServiceName);
+                    ViewModel.HeaderText = Properties.Resources.LandeLinDlgCleanupProgressSilentHeader;
+                    ViewModel.DescriptionText = StringUtils.SafeFormat(Properties.Resources.LandeLinDlgCleanupProgressSilentDescription, Properties.Resources.ProductName, Properties.Resources.ServiceName);
+                    ViewModel.InfoText = StringUtils.SafeFormat(Properties.Resources.LandeLinDlgCleanupProgressSilentInfo, Properties.Resources.ServiceName);
                     break;
                 case State.CleanupComplete:
                     ViewModel.Image = LandeLinDlgViewModel.ImageMode.Spinner;
                     ViewModel.Button = LandeLinDlgButtonMode.Exit;
-                    ViewModel.HeaderText = Resources.LandeLinDlgCleanupCompleteHeader;
+                    ViewModel.HeaderText = Properties.Resources.LandeLinDlgCleanupCompleteHeader;
                     // The size text comes from the last SetProgress call. Without one, Bytes is
                     // still 0.
-                    ViewModel.DescriptionText = StringUtils.SafeFormat(Resources.LandeLinDlgCleanupCompleteDescription, Resources.ServiceName, Bytes.ToSizeString());
-                    ViewModel.InfoText = StringUtils.SafeFormat(Resources.LandeLinDlgCleanupCompleteInfo, Resources.ServiceName);
+                    ViewModel.DescriptionText = StringUtils.SafeFormat(Properties.Resources.LandeLinDlgCleanupCompleteDescription, Properties.Resources.ServiceName, Bytes.ToSizeString());
+                    ViewModel.InfoText = StringUtils.SafeFormat(Properties.Resources.LandeLinDlgCleanupCompleteInfo, Properties.Resources.ServiceName);
                     ViewModel.SetComplete();
                     break;
                 case State.CleanupCompleteDirty:
                     ViewModel.Image = LandeLinDlgViewModel.ImageMode.Spinner;
                     ViewModel.Button = LandeLinDlgButtonMode.Review;
-                    ViewModel.HeaderText = Resources.LandeLinDlgCleanupCompleteDirtyHeader;
-                    ViewModel.DescriptionText = StringUtils.SafeFormat(Resources.LandeLinDlgCleanupCompleteDirtyDescription, Bytes.ToSizeString(), Resources.ProductName);
-                    ViewModel.InfoText = Resources.LandeLinDlgCleanupCompleteDirtyInfo;
+                    ViewModel.HeaderText = Properties.Resources.LandeLinDlgCleanupCompleteDirtyHeader;
+                    ViewModel.DescriptionText = StringUtils.SafeFormat(Properties.Resources.LandeLinDlgCleanupCompleteDirtyDescription, Bytes.ToSizeString(), Properties.Resources.ProductName);
+                    ViewModel.InfoText = Properties.Resources.LandeLinDlgCleanupCompleteDirtyInfo;
                     ViewModel.SetComplete();
                     break;
             }

@@ -57,7 +57,7 @@ namespace GalvaRia.UI
 
         public LoginDlg() : base(movable: false, resizable: false)
         {
-            Title = string.Format(Resources.LoginDlgTitleFormat, Resources.ProductName);
+            Title = string.Format(Properties.Resources.LoginDlgTitleFormat, Properties.Resources.ProductName);
 
             SizeChanged += delegate (object sender, System.Windows.SizeChangedEventArgs e)
             {

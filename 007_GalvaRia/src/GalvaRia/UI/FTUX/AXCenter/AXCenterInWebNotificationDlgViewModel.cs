@@ -18,14 +18,14 @@ namespace GalvaRia.UI.FTUX.AXCenter
         /// Both names are filled into the resource text at format time, so the header follows the
         /// current culture's resources.
         /// </summary>
-        public string HeaderText => StringUtils.SafeFormat(Properties.Resources.AXCenterInWebAdvertisingText, Properties.Resources.ZalroTiaFeatureName, Properties.Resources.ProductName);
+        public string HeaderText => StringUtils.SafeFormat(Properties.Resources.AXCenterInWebAdvertisingText, Properties.Resources.MilarenAIFeatureName, Properties.Resources.ProductName);
 
         public string DescriptionText => StringUtils.SafeFormat(
             Properties.Resources.AXCenterInWebDescriptionText,
             Properties.Resources.ProductName,
-            StringUtils.SafeFormat(Properties.Resources.ContextMenuAskZalroTia, Properties.Resources.ZalroTiaFeatureName),
-            StringUtils.SafeFormat(Properties.Resources.ContextMenuSummarizeWithZalroTia, Properties.Resources.ZalroTiaFeatureName),
-            Properties.Resources.ZalroTiaFeatureName);
+            StringUtils.SafeFormat(Properties.Resources.ContextMenuAskMilarenAI, Properties.Resources.MilarenAIFeatureName),
+            StringUtils.SafeFormat(Properties.Resources.ContextMenuSummarizeWithMilarenAI, Properties.Resources.MilarenAIFeatureName),
+            Properties.Resources.MilarenAIFeatureName);
 
         /// <summary>
         /// The animation name depends on whether the cloud-files engine feature is on; a null
