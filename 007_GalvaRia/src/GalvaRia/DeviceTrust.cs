@@ -92,10 +92,10 @@ namespace GalvaRia
                 case PostureLoglevel.WARNING:
                     return Shared.Logger.LogLevel.Warning;
                 case PostureLoglevel.DEBUG:
-                    return Shared.Logger.LogLevel.Verbose;
+                    return Shared.Logger.LogLevel.Debug;
                 case PostureLoglevel.TRACE:
                     // TRACE output is routed to the Pii level.
-                    return Shared.Logger.LogLevel.Pii;
+                    return Shared.Logger.LogLevel.Trace;
                 default:
                     return Shared.Logger.LogLevel.Warning;
             }

@@ -1,7 +1,8 @@
 using Microsoft.Win32;
 using Shared;
 using Shared.UI;
-using static Shared.Native.Shell32;
+using Shared.Native.Shell32;
+using static Shared.Native.Shell32.NativeMethods;
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -119,7 +120,7 @@ namespace GalvaRia
             }
             catch (Exception e)
             {
-                Logger.LogException(Logger.LogLevel.ERROR, e, $"path: '{path}'");
+                Logger.LogException(Logger.LogLevel.Error, e, $"path: '{path}'");
                 return false;
             }
 
@@ -157,13 +158,13 @@ namespace GalvaRia
                 }
                 catch (Exception ex)
                 {
-                    Logger.LogException(Logger.LogLevel.WARN, ex, $"Using COM failed - directory: '{directoryPath}', selected file: '{selectedFileName}'");
+                    Logger.LogException(Logger.LogLevel.Warning, ex, $"Using COM failed - directory: '{directoryPath}', selected file: '{selectedFileName}'");
                     OpenFolderUsingExplorerProcess(directoryPath, selectedFileName);
                 }
             }
             catch (Exception e)
             {
-                Logger.LogException(Logger.LogLevel.ERROR, e, $"path: '{path}'");
+                Logger.LogException(Logger.LogLevel.Error, e, $"path: '{path}'");
                 return false;
             }
 
@@ -250,7 +251,7 @@ namespace GalvaRia
                     }
                     catch (Exception ex)
                     {
-                        Logger.LogException(Logger.LogLevel.WARN, ex, $"Failed to check known folder: {folderId}");
+                        Logger.LogException(Logger.LogLevel.Warning, ex, $"Failed to check known folder: {folderId}");
                     }
                 }
 
@@ -259,7 +260,7 @@ namespace GalvaRia
             }
             catch (Exception e)
             {
-                Logger.LogException(Logger.LogLevel.ERROR, e, "Failed to check folder redirection");
+                Logger.LogException(Logger.LogLevel.Error, e, "Failed to check folder redirection");
                 return false; // Default to false
             }
         }
@@ -502,14 +503,14 @@ namespace GalvaRia
                         catch (Exception e)
                         {
                             // try next item in the loop to resolve
-                            Logger.LogException(Logger.LogLevel.INFO, e, $"Failed to read for namespace enumeration: '{key}'");
+                            Logger.LogException(Logger.LogLevel.Info, e, $"Failed to read for namespace enumeration: '{key}'");
                         }
                     }
                 }
             }
             catch (Exception e)
             {
-                Logger.LogException(Logger.LogLevel.WARN, e, "Failed to do namespace enumeration");
+                Logger.LogException(Logger.LogLevel.Warning, e, "Failed to do namespace enumeration");
             }
 
             return null;

@@ -1,7 +1,7 @@
 using GalvaRia.Model;
 using Shared;
 using Shared.Native.Shell32;
-using Shared.Native.ImageList;
+using static Shared.Native.ImageList;
 using Shared.UI;
 using System;
 using System.Collections.Generic;

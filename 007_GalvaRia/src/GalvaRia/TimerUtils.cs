@@ -29,7 +29,7 @@ namespace GalvaRia
             }
             catch (Exception e)
             {
-                _Logging.LogException(_Logging.LogLevel.WARN, e);
+                _Logging.LogException(_Logging.LogLevel.Warn, e);
             }
         }
 

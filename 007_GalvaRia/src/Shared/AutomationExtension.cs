@@ -150,7 +150,7 @@ namespace Shared
     {
       try
       {
-        if(checkMilaren.Current.ControlType == ControlType.CheckMilaren)
+        if(checkMilaren.Current.ControlType == ControlType.CheckBox)
         {
           var pattern = checkMilaren.GetCurrentPattern(TogglePattern.Pattern) as TogglePattern;
           if(pattern.Current.ToggleState == ToggleState.Indeterminate) return null;
@@ -172,7 +172,7 @@ namespace Shared
     {
       try
       {
-        if(checkMilaren.Current.ControlType == ControlType.CheckMilaren)
+        if(checkMilaren.Current.ControlType == ControlType.CheckBox)
         {
           var pattern = checkMilaren.GetCurrentPattern(TogglePattern.Pattern) as TogglePattern;
           if(pattern.Current.ToggleState == ToggleState.On && check == false ||
@@ -229,7 +229,7 @@ namespace Shared
       }
       catch(Exception e)
       {
-        Logger.LogException(Logger.LogLevel.Warn, e, $"Failed to click button: {button}");
+        Logger.LogException(Logger.LogLevel.Warning, e, $"Failed to click button: {button}");
       }
       return false;
     }

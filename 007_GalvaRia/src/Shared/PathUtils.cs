@@ -42,7 +42,7 @@ namespace Shared
             // The returned buffer is CoTaskMem-allocated and must be freed even on failure, hence
             // the finally block.
             if (Shared.Native.Shell32.NativeMethods.SHGetKnownFolderPath(
-                Shared.Native.Shell32.FOLDERID_Links,
+                Shared.Native.Shell32.NativeMethods.FOLDERID_Links,
                 Shared.Native.Shell32.KNOWN_FOLDER_FLAG.KF_FLAG_DEFAULT,
                 IntPtr.Zero,
                 out pathPtr) == 0)

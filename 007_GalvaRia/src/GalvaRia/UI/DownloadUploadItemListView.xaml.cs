@@ -103,7 +103,7 @@ namespace GalvaRia.UI
             }
             catch (Exception ex)
             {
-                Shared.Logger.LogException(Shared.Logger.LogLevel.ERROR, ex, "Failed grouping collection");
+                Shared.Logger.LogException(Shared.Logger.LogLevel.Error, ex, "Failed grouping collection");
             }
         }
 

@@ -54,7 +54,7 @@ namespace GalvaRia.UI
             }
             catch (Exception ex)
             {
-                Logger.LogException(Logger.LogLevel.ERROR, ex, "Failed moving the scroll to top");
+                Logger.LogException(Logger.LogLevel.Error, ex, "Failed moving the scroll to top");
             }
         }
     }

@@ -83,7 +83,7 @@ namespace GalvaRia.UI
 			}
 			catch (System.Exception exc)
 			{
-				Shared.Logger.LogException(Shared.Logger.LogLevel.ERROR, exc, "Failed moving the scroll to top");
+				Shared.Logger.LogException(Shared.Logger.LogLevel.Error, exc, "Failed moving the scroll to top");
 			}
 		}
 

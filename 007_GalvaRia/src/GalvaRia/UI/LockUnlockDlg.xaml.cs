@@ -146,7 +146,7 @@ namespace GalvaRia.UI
 				}
 				catch (Exception e)
 				{
-					Logger.LogException(Logger.LogLevel.DEBUG, e);
+					Logger.LogException(Logger.LogLevel.Debug, e);
 				}
 				finally
 				{

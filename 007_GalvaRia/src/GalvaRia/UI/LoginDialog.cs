@@ -109,7 +109,7 @@ namespace GalvaRia.UI
             [CallerFilePath] string filePath = null,
             [CallerLineNumber] int lineNumber = default(int),
             [CallerMemberName] string callerName = null) =>
-            Logger.Info($"Login navigation: {Logger.ObfuscateUri(uri, StateQueryName, CodeQueryName)}", Logger.ArgStop.None, filePath, lineNumber, callerName);
+            Logger.Info($"Login navigation: {Logger.ObfuscateUri(uri, new[] { StateQueryName, CodeQueryName })}", Logger.ArgStop.Stop, filePath, lineNumber, callerName);
 
         /// <summary>
         /// A missing code means the user closed the dialog before sign-in finished. In that case

@@ -157,7 +157,7 @@ namespace GalvaRia.UI
             }
             catch (Exception ex)
             {
-                _Logging.LogException(_Logging.LogLevel.WARN, ex);
+                _Logging.LogException(_Logging.LogLevel.Warn, ex);
             }
         }
 
@@ -198,7 +198,7 @@ namespace GalvaRia.UI
             }
             catch (Exception ex)
             {
-                _Logging.LogException(_Logging.LogLevel.WARN, ex);
+                _Logging.LogException(_Logging.LogLevel.Warn, ex);
             }
         }
         #endregion event-handling methods

@@ -12,7 +12,6 @@ using Microsoft.Web.WebView2.Wpf;
 using Shared;
 using Utilities;
 
-using static Shared.NativeMethods;
 
 namespace GalvaRia.UI
 {

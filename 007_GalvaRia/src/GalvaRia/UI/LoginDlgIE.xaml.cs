@@ -104,7 +104,7 @@ namespace GalvaRia.UI
             }
             catch (Exception e)
             {
-                Logger.LogException(Logger.LogLevel.ERROR, e, "invalid url: " + url);
+                Logger.LogException(Logger.LogLevel.Error, e, "invalid url: " + url);
                 urlIsLocal = false;
             }
 
@@ -180,7 +180,7 @@ namespace GalvaRia.UI
             }
             catch (Exception exc)
             {
-                Logger.LogException(Logger.LogLevel.MUSTFIX, exc);
+                Logger.LogException(Logger.LogLevel.Error, exc);
             }
         }
 
@@ -220,7 +220,7 @@ namespace GalvaRia.UI
             }
             catch (Exception exc)
             {
-                Logger.LogException(Logger.LogLevel.MUSTFIX, exc);
+                Logger.LogException(Logger.LogLevel.Error, exc);
             }
 
             ShowPreservedContentInExplorer();

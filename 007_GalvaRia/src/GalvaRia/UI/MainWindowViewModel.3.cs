@@ -11,7 +11,6 @@ using GalvaRia.Model;
 using GalvaRia.UI.AxCenter;
 using BelleLin.Common;
 using SyncUIIPC;
-using static Shared.NativeMethods;
 using GalvaRia;
 using Shared.Configuration;
 

@@ -33,7 +33,7 @@ namespace GalvaRia.UI
             }
             catch (Exception e) // Null handled by the Creator class
             {
-                Logger.LogException(Logger.LogLevel.ERROR, e);
+                Logger.LogException(Logger.LogLevel.Error, e);
                 return;
             }
 
@@ -67,7 +67,7 @@ namespace GalvaRia.UI
             }
             catch (Exception e) // Null handled by the Creator class
             {
-                Logger.LogException(Logger.LogLevel.ERROR, e);
+                Logger.LogException(Logger.LogLevel.Error, e);
                 return;
             }
 
@@ -95,7 +95,7 @@ namespace GalvaRia.UI
             }
             catch (Exception e) // Null handled by the Creator class
             {
-                Logger.LogException(Logger.LogLevel.ERROR, e);
+                Logger.LogException(Logger.LogLevel.Error, e);
                 return;
             }
 
@@ -140,7 +140,7 @@ namespace GalvaRia.UI
             }
             catch (Exception e) // Null handled by the Creator class
             {
-                Logger.LogException(Logger.LogLevel.ERROR, e);
+                Logger.LogException(Logger.LogLevel.Error, e);
                 return;
             }
 

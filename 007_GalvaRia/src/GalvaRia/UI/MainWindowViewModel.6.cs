@@ -69,7 +69,7 @@ namespace GalvaRia.UI {
             }
             catch (Exception exception)
             {
-                Logger.LogException(exception, "Failed to open help page - url: https://support.example/hc/articles/360043697494");
+                Logger.LogException(Logger.LogLevel.Error, exception, "Failed to open help page - url: https://support.example/hc/articles/360043697494");
             }
         }
 

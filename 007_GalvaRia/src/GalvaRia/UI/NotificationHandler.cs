@@ -1706,7 +1706,7 @@ namespace GalvaRia.UI
             }
             catch (Exception exception)
             {
-                Logger.LogException(Logger.LogLevel.Critical, exception);
+                Logger.LogException(Logger.LogLevel.Fatal, exception);
                 return;
             }
 

@@ -142,7 +142,7 @@ namespace GalvaRia.UI
 			catch (Exception ex)
 			{
 				Shared.Logger.LogException(
-					Shared.Logger.LogLevel.Critical, ex);
+					Shared.Logger.LogLevel.Fatal, ex);
 			}
 		}
 

@@ -275,7 +275,7 @@ namespace GalvaRia.UI
 				}
 				catch (Exception ex)
 				{
-					S.Logger.LogException(S.Logger.LogLevel.ERROR_I, ex, "Failed to open url: '" + urlString + "' for problem item.");
+					S.Logger.LogException(S.Logger.LogLevel.Error, ex, "Failed to open url: '" + urlString + "' for problem item.");
 				}
 			}
 		}

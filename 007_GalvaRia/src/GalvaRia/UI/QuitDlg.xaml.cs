@@ -61,7 +61,7 @@ namespace GalvaRia.UI
 			}
 			catch (Exception ex)
 			{
-				Shared.Logger.LogException(Shared.Logger.LogLevel.ERROR_I, ex, "Failed moving the scroll to top");
+				Shared.Logger.LogException(Shared.Logger.LogLevel.Error, ex, "Failed moving the scroll to top");
 			}
 		}
 	}

@@ -148,7 +148,7 @@ namespace GalvaRia.UI
             }
             catch (Exception ex)
             {
-                Logger.LogException(ex);
+                Logger.LogException(Logger.LogLevel.Error, ex);
                 this.webView2Initialised = false;
             }
 
@@ -322,7 +322,7 @@ namespace GalvaRia.UI
             }
             catch (Exception ex)
             {
-                Logger.LogException(ex);
+                Logger.LogException(Logger.LogLevel.Error, ex);
             }
         }
 
@@ -368,7 +368,7 @@ namespace GalvaRia.UI
             }
             catch (Exception ex)
             {
-                Logger.LogException(ex);
+                Logger.LogException(Logger.LogLevel.Error, ex);
             }
         }
 
@@ -403,7 +403,7 @@ namespace GalvaRia.UI
             }
             catch (Exception ex)
             {
-                Logger.LogException(ex);
+                Logger.LogException(Logger.LogLevel.Error, ex);
                 ReportFailureAndCloseDialog(ShareFailureReason.WebView2NotAvailable);
             }
         }
@@ -642,7 +642,7 @@ namespace GalvaRia.UI
             }
             catch (Exception e)
             {
-                Logger.LogException(e);
+                Logger.LogException(Logger.LogLevel.Error, e);
                 return;
             }
         }
@@ -692,7 +692,7 @@ namespace GalvaRia.UI
             catch (UriFormatException ex)
             {
                 Logger.Error("Share prompt invalid URI: " + e.Uri.ToString());
-                Logger.LogException(ex);
+                Logger.LogException(Logger.LogLevel.Error, ex);
             }
         }
 
@@ -798,12 +798,12 @@ namespace GalvaRia.UI
             }
             catch (WebView2RuntimeNotFoundException ex)
             {
-                Logger.LogException(ex);
+                Logger.LogException(Logger.LogLevel.Error, ex);
                 ReportFailureAndCloseDialog(ShareFailureReason.WebView2NotAvailable);
             }
             catch (Exception ex)
             {
-                Logger.LogException(ex);
+                Logger.LogException(Logger.LogLevel.Error, ex);
                 ReportFailureAndCloseDialog(ShareFailureReason.WebView2Failed);
             }
         }

@@ -10,7 +10,7 @@ namespace Shared.UI
     /// hide the base setters, so assigning them through a MessageTextMilaren reference does not
     /// compile.
     /// </summary>
-    public class MessageTextMilaren : RichTextMilaren
+    public class MessageTextMilaren : RichTextBox
     {
         public static readonly DependencyProperty MessageBodyProperty = DependencyProperty.Register("MessageBody", typeof(string), typeof(MessageTextMilaren),
             new FrameworkPropertyMetadata(null, OnMessageBodyPropertyChanged));

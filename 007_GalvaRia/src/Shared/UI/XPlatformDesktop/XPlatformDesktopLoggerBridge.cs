@@ -36,7 +36,7 @@ namespace Shared.UI.XPlatformDesktop
                 case XPlatformDesktopLogLevel.Info:
                     return Logger.LogLevel.Info;
                 case XPlatformDesktopLogLevel.Warning:
-                    return Logger.LogLevel.Warn;
+                    return Logger.LogLevel.Warning;
                 case XPlatformDesktopLogLevel.Error:
                     return Logger.LogLevel.Error;
                 default:

@@ -1,0 +1,28 @@
+using System.Runtime.InteropServices;
+
+namespace Shared.Native.Common
+{
+    /// <summary>
+    /// A class, so a native call that fills a RECT takes it as a pointer and the caller reads the
+    /// result from the same instance.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    internal class RECT
+    {
+        public int left;
+        public int top;
+        public int right;
+        public int bottom;
+
+        public int Width => right - left;
+
+        public int Height => bottom - top;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    internal struct POINT
+    {
+        public int x;
+        public int y;
+    }
+}
