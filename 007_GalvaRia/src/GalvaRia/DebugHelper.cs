@@ -4,7 +4,7 @@ namespace GalvaRia
     using System.ComponentModel;
     using System.Windows;
     using Shared;
-    using Shared.Native.Common;
+    using static Shared.Native.Common;
     using Shared.UI;
     
     /// <summary> Helper methods to use while debugging </summary>

@@ -1,5 +1,5 @@
 using Shared;
-using Shared.Native.Common;
+using static Shared.Native.Common;
 using Shared.Native.Shell32;
 using Shared.Native.User32;
 using System;

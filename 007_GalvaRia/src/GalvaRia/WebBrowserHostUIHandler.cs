@@ -8,6 +8,7 @@ namespace GalvaRia
     using System.Windows.Media;
     using System.Windows.Navigation;
     using Shared.Native;
+    using static Shared.Native.OleCommandTarget;
     using Common = Shared.Native.Common;
 
     /// <summary>
@@ -113,7 +114,7 @@ namespace GalvaRia
             return Common.E_NOTIMPL;
         }
 
-        uint IDocHostUIHandler.TranslateAccelerator(MSG lpMsg, ref Guid pguidCmdGroup, uint nCmdID)
+        uint IDocHostUIHandler.TranslateAccelerator(ref MSG lpMsg, ref Guid pguidCmdGroup, uint nCmdID)
         {
             //let WPF try to process the accelerator
             return Common.S_FALSE;

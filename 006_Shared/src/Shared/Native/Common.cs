@@ -1,28 +1,37 @@
 using System.Runtime.InteropServices;
 
-namespace Shared.Native.Common
+namespace Shared.Native
 {
     /// <summary>
-    /// A class, so a native call that fills a RECT takes it as a pointer and the caller reads the
-    /// result from the same instance.
+    /// Types and HRESULTs that several modules share.
     /// </summary>
-    [StructLayout(LayoutKind.Sequential)]
-    internal class RECT
+    internal static class Common
     {
-        public int left;
-        public int top;
-        public int right;
-        public int bottom;
+        internal const uint S_FALSE = 1;
+        internal const uint E_NOTIMPL = 0x80004001;
 
-        public int Width => right - left;
+        /// <summary>
+        /// A class, so a native call that fills a RECT takes it as a pointer and the caller reads
+        /// the result from the same instance.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
+        internal class RECT
+        {
+            public int left;
+            public int top;
+            public int right;
+            public int bottom;
 
-        public int Height => bottom - top;
-    }
+            public int Width => right - left;
 
-    [StructLayout(LayoutKind.Sequential)]
-    internal struct POINT
-    {
-        public int x;
-        public int y;
+            public int Height => bottom - top;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        internal class POINT
+        {
+            public int x;
+            public int y;
+        }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
-using Shared.Native.Common;
+using static Shared.Native.Common;
 
 namespace Shared.Native.Shell32
 {

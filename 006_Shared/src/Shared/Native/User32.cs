@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using Shared.Native.Common;
+using static Shared.Native.Common;
 
 namespace Shared.Native.User32
 {

@@ -1,5 +1,5 @@
 using Microsoft.Win32;
-using Shared.Native.Common;
+using static Shared.Native.Common;
 using Shared.Native.User32;
 using System;
 using System.Runtime.InteropServices;
