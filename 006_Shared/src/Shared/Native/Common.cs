@@ -2,6 +2,11 @@ using System.Runtime.InteropServices;
 
 namespace Shared.Native
 {
+    internal static class HResult
+    {
+        internal const uint S_OK = 0;
+    }
+
     /// <summary>
     /// Types and HRESULTs that several modules share.
     /// </summary>

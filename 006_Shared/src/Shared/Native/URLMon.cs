@@ -1,14 +1,6 @@
 using System.Runtime.InteropServices;
 using System.Text;
 
-namespace Shared.Native
-{
-    internal static class HResult
-    {
-        internal const uint S_OK = 0;
-    }
-}
-
 namespace Shared.Native.URLMon
 {
     internal enum UrlMkssflag : uint
