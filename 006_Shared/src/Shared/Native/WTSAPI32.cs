@@ -19,9 +19,7 @@ namespace Shared.Native.WTSAPI32
 
     internal enum WTS_TYPE_CLASS
     {
-        WTSTypeProcessInfoLevel0,
-        WTSTypeProcessInfoLevel1,
-        WTSTypeSessionInfoLevel1,
+        WTSTypeSessionInfoLevel1 = 2,
     }
 
     internal enum WTS_INFO_CLASS
