@@ -7,8 +7,8 @@ namespace BelleLin
   /// </summary>
   public enum MetricType
   {
-    COUNT = 0,
-    TIME = 1,
+    Count = 0,
+    Time = 1,
   }
   
   /// <summary>
@@ -17,311 +17,315 @@ namespace BelleLin
   /// </summary>
   public enum PromptType
   {
-    LOGIN = 0,
-    READONLY_EDIT_RECOVERY = 1,
-    READONLY_EDIT_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 2,
-    READONLY_MOVE_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 3,
-    READONLY_RENAME_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 4,
-    READONLY_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 5,
-    FORBIDDEN_BY_ACCESS_POLICY_MOVE_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 6,
-    FORBIDDEN_BY_ACCESS_POLICY_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 7,
-    LOGOUT_TOKEN_EXPIRED = 8,
-    ALLOWLIST_KEXT_DIALOG_SHOW_INSTRUCTIONS_TO_ALLOWLIST = 9,
-    KEXT_LOAD_FAILED = 10,
-    RESTARTING_UPDATE_FAILED = 11,
-    RESTARTING_LOGOUT_REBOOT_REQUIRED = 12,
-    UNAUTHORIZED_DEVICE = 13,
-    SESSION_STORAGE_FAILED = 14,
-    RUNAWAY_PROCESS_PROMPT = 15,
-    SYNC_CLEANUP_FOLDER_RENAME_FAILED = 16,
-    DEBUG_PROMPT = 17,
-    LOCK_FILE = 18,
-    FILE_LOCKED_BY_COLLABORATOR = 19,
-    USER_ID_CHANGED = 20,
-    USER_ID_AND_LOGIN_CHANGED = 21,
-    IGNORED_ITEM_PROMPT = 22,
-    ONE_CLICK_AUTO_RESET_NO_PRESERVED_CONTENT_PROMPT = 23,
-    ONE_CLICK_AUTO_RESET_PRESERVED_CONTENT_INFO_PROMPT = 24,
-    MOUNT_VOLUME_CHANGED_PRESERVE_UNSYNCED_CONTENT_INFO_PROMPT = 25,
-    UNSYNCED_CONTENT_PRESERVED = 26,
-    COAUTH_ONBOARDING_ON_CLOSE_FILE = 27,
-    SEND_TO_MILAREN_SIGN_FAILED = 28,
-    OPENING_DEFAULT_BROWSER_FAILED = 29,
-    LARGE_FOLDER_DELETED = 30,
-    LARGE_FOLDER_MOVED = 31,
-    CBFS_DRIVER_ON_ARM_BASED_DEVICE = 32,
-    CF_TO_CBFS_ROLLBACK = 33,
-    EXTERNAL_DRIVE_ADMIN_SETTING_DISABLED = 34,
-    ITEM_MOVED_FROM_COLLABORATED_TO_PRIVATE_FOLDER = 35,
-    ITEM_MOVED_TO_EXTERNALLY_OWNED_FOLDER = 36,
-    MOVE_AND_CHANGE_COLLABORATORS = 37,
-    MOVE_AND_TRANSFER_OWNERSHIP = 38,
-    CHANGING_MILAREN_MOUNT_VOLUME_SUCCEEDED = 39,
-    HIDE_UNHIDE_MFO_ITEM_WARNING = 40,
-    SHARE = 41,
-    SHARE_FAILED = 42,
-    CF_CLEANUP_FAILED = 43,
-    STALE_OFFICE_FILE = 44,
-    AX_CENTER_UNSUPPORTED = 45,
-    API_VERSION_BLOCKED_UPDATE_READY = 46,
-    API_VERSION_BLOCKED_MANUAL_DOWNLOAD = 47,
-    OPEN_WITH_APP_FAILED = 48,
-    LARGE_FILE_UPLOAD = 49,
+    Login = 0,
+    ReadonlyEditRecovery = 1,
+    ReadonlyEditRecoveryFailureOpenFileHandle = 2,
+    ReadonlyMoveRecoveryFailureOpenFileHandle = 3,
+    ReadonlyRenameRecoveryFailureOpenFileHandle = 4,
+    ReadonlyMoveRecoveryFailureSourceParentDeleted = 5,
+    ForbiddenByAccessPolicyMoveRecoveryFailureOpenFileHandle = 6,
+    ForbiddenByAccessPolicyMoveRecoveryFailureSourceParentDeleted = 7,
+    LogoutTokenExpired = 8,
+    AllowlistKextDialogShowInstructionsToAllowlist = 9,
+    KextLoadFailed = 10,
+    RestartingUpdateFailed = 11,
+    RestartingLogoutRebootRequired = 12,
+    UnauthorizedDevice = 13,
+    SessionStorageFailed = 14,
+    RunawayProcessPrompt = 15,
+    SyncCleanupFolderRenameFailed = 16,
+    DebugPrompt = 17,
+    LockFile = 18,
+    FileLockedByCollaborator = 19,
+    UserIdChanged = 20,
+    UserIdAndLoginChanged = 21,
+    IgnoredItemPrompt = 22,
+    ResetNoPreserveContent = 23,
+    ResetPreserveContent = 24,
+    MountVolumeChangedPreserveUnsyncedContent = 25,
+    UnsyncedContentPreserved = 26,
+    CoAuthOnboardingOnCloseFile = 27,
+    SendToMilarenSignFailed = 28,
+    OpeningDefaultBrowserFailed = 29,
+    LargeFolderDeleted = 30,
+    LargeFolderMoved = 31,
+    CbfsDriverOnArmBasedDevice = 32,
+    CfToCbfsRollback = 33,
+    ExternalDriveAdminSettingDisabled = 34,
+    ItemMovedFromCollaboratedToPrivateFolder = 35,
+    ItemMovedToExternallyOwnedFolder = 36,
+    MoveAndChangeCollaborators = 37,
+    MoveAndTransferOwnership = 38,
+    ChangingMilarenMountVolumeSucceeded = 39,
+    HideUnhideMFOWarning = 40,
+    Share = 41,
+    ShareFailed = 42,
+    CfCleanupFailed = 43,
+    StaleOfficeFile = 44,
+    AxCenterUnsupported = 45,
+    ApiVersionBlockedUpdateReady = 46,
+    ApiVersionBlockedManualDownload = 47,
+    OpenWithAppFailed = 48,
+    LargeFileUpload = 49,
   }
   
   public enum NotificationType
   {
-    NEW_PROBLEM_ITEMS = 0,
-    CANNOT_CONSTRUCT_SHARING_URL = 1,
-    CANNOT_CONSTRUCT_WEBAPP_URL = 2,
-    CONFLICT_RESOLVED = 3,
-    LOCK_UNLOCK = 4,
+    NewProblemItems = 0,
+    CannotConstructSharingURL = 1,
+    CannotConstructWebAppURL = 2,
+    ConflictResolved = 3,
+    LockUnlock = 4,
     /// <summary>
-    /// PromptType.SESSION_STORAGE_FAILED is 14, so an integer cast between the two enums pairs the
+    /// PromptType.SessionStorageFailed is 14, so an integer cast between the two enums pairs the
     /// wrong members.
     /// </summary>
-    SESSION_STORAGE_FAILED = 5,
-    SHARE_LINK_COMPLETED = 6,
-    READONLY_FAILURE = 7,
-    FS_OPEN_FOLDER_FAILED = 8,
-    CREATE_BOXNOTE_FAILED = 9,
-    CREATE_BOXCANVAS_FAILED = 10,
-    CANNOT_OPEN_OFFLINE = 11,
-    CANNOT_OPEN_FOLDER_OFFLINE = 12,
-    GENERIC_DOWNLOAD_FAILED_REACHED_HD_CAP = 13,
-    SPECIFIC_DOWNLOAD_FAILED_REACHED_HD_CAP = 14,
-    FORBIDDEN_BY_ACCESS_POLICY = 15,
-    MAC_PACKAGE_UPLOAD_PROBLEM_ITEMS = 16,
-    LEGACY_FUSE_PACKAGE_UPLOAD_PROBLEM_ITEMS = 17,
-    CANNOT_RETRY_PROBLEM_ITEMS_OFFLINE = 18,
-    CANNOT_ACCESS_INSUFFICIENT_PERMISSION = 19,
-    SEARCH_IN_FOLDER_FAILED = 20,
-    UPLOAD_FAILED_TOO_LARGE = 21,
-    UPLOAD_FAILED_QUOTA_EXCEEDED = 22,
-    GSUITE_RENAME_FORBIDDEN = 23,
-    REFRESH_COMPLETED = 24,
-    UNSUPPORTED_RENAME_FORBIDDEN = 25,
-    UNCACHED_FILES_IN_FOLDER = 26,
-    INFORMATION_BARRIER_POLICY = 27,
-    MARK_FOR_OFFLINE_NOT_ENABLED = 28,
-    MARK_FOR_OFFLINE_NOT_ENABLED_MULTI_ITEM = 29,
-    MAC_UPDATE_SUCCESS = 30,
-    MAC_UPDATE_SUCCESS_AND_SHOW_FTUX = 31,
-    FPE_SILENT_UPDATE_PENDING = 32,
-    LOGS_SENT = 33,
-    SEND_TO_MILAREN_SIGN_INITIATED = 34,
-    NEW_UPLOAD_PROBLEM_ITEMS = 35,
-    HIDE_ITEM_IN_PROGRESS = 36,
-    HIDE_ITEM_COMPLETED = 37,
-    HIDE_ITEM_FAILED = 38,
-    HIDE_ITEM_FAILED_CONTEXT_MENU = 39,
-    HIDE_ITEM_FAILED_PROBLEM_ITEM = 40,
-    HIDE_ITEM_MULTIPLE_FAILED_PROBLEM_ITEMS = 41,
-    UNHIDE_ITEM_FAILED = 42,
-    CONFLICT_WITH_HIDDEN_ITEM_RESOLVED = 43,
-    COLLABORATED_SUBFOLDER_OWNERSHIP_CHANGE = 44,
-    ASK_MILAREN_AI_PROBLEM_ITEMS = 45,
-    HIDE_UNHIDE_FEATURE_REMINDER = 46,
-    FS_OPEN_FOLDERS_FAILED_AGGREGATE = 47,
-    LOGIN_COMPLETE = 48,
+    SessionStorageFailed = 5,
+    ShareLinkCompleted = 6,
+    ReadonlyFailure = 7,
+    FSOpenFolderFailed = 8,
+    CreateBoxnoteFailed = 9,
+    CreateBoxcanvasFailed = 10,
+    CannotOpenOffline = 11,
+    CannotOpenFolderOffline = 12,
+    GenericDownloadFailedReachedHDCap = 13,
+    SpecificDownloadFailedReachedHDCap = 14,
+    ForbiddenByAccessPolicy = 15,
+    MacPackageUploadProblemItems = 16,
+    LegacyFusePackageUploadProblemItems = 17,
+    CannotRetryProblemItemsOffline = 18,
+    CannotAccessInsufficientPermission = 19,
+    SearchInFolderFailed = 20,
+    UploadFailedTooLarge = 21,
+    UploadFailedQuotaExceeded = 22,
+    GSuiteRenameForbidden = 23,
+    RefreshCompleted = 24,
+    UnsupportedRenameForbidden = 25,
+    UncachedFilesInFolder = 26,
+    InformationBarrierPolicy = 27,
+    MarkForOfflineNotEnabled = 28,
+    MarkForOfflineNotEnabledMultiItem = 29,
+    MacUpdateSuccess = 30,
+    MacUpdateSuccessAndShowFtux = 31,
+    FpeSilentUpdatePending = 32,
+    LogsSent = 33,
+    SendToMilarenSignInitiated = 34,
+    NewUploadProblemItems = 35,
+    HideItemInProgress = 36,
+    HideItemCompleted = 37,
+    HideItemFailed = 38,
+    HideItemFailedContextMenu = 39,
+    HideItemFailedProblemItem = 40,
+    HideItemMultipleFailedProblemItems = 41,
+    UnhideItemFailed = 42,
+    ConflictWithHiddenItemResolved = 43,
+    CollaboratedSubfolderOwnershipChange = 44,
+    AskMilarenAiProblemItems = 45,
+    HideUnhideFeatureReminder = 46,
+    FSOpenFoldersFailedAggregate = 47,
+    LoginComplete = 48,
   }
   
   public enum OpenUrlActionType
   {
-    EXTERNAL_BROWSER_LOGIN = 0,
-    GENERIC = 1,
+    LoginProxy = 0,
+    Unknown = 1,
+    Browser = 2,
+    OpenDefaultBrowser = 3,
+    ResolveAndOpen = 4,
+    UpdateAiFeaturesHelpArticle = 5,
   }
   
   /// <summary>
-  /// NONE (0) is what an unset field reads as, while UNKNOWN (34) is a separate, reported reason.
+  /// None (0) is what an unset field reads as, while Unknown (34) is a separate, reported reason.
   /// Several names also appear in PromptType with different numbers, for example
-  /// READONLY_MOVE_RECOVERY_FAILURE_OPEN_FILE_HANDLE is 2 here and 3 there. Map between the two by
+  /// ReadonlyMoveRecoveryFailureOpenFileHandle is 2 here and 3 there. Map between the two by
   /// name, never by casting the integer.
   /// </summary>
   public enum ProblemItemReason
   {
-    NONE = 0,
-    PERMISSION_ERROR_CANNOT_MOVE_ITEM = 1,
-    READONLY_MOVE_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 2,
-    READONLY_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 3,
-    PERMISSION_ERROR_CANNOT_RENAME_ITEM = 4,
-    READONLY_RENAME_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 5,
-    READONLY_EDIT_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 6,
-    PERMISSION_ERROR_CANNOT_UPLOAD_ITEM = 7,
-    ACCESS_EXCEPTION_EKM = 8,
-    CANNOT_MAKE_COLLABORATED_SUBFOLDER_PRIVATE = 9,
-    CANNOT_MAKE_COLLABORATED_SUBFOLDER_PRIVATE_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 10,
-    DEPENDENCY_FAILED = 11,
-    ITEM_DELETED = 12,
-    ITEM_LOCKED = 13,
-    ITEM_LOCKED_LOCALLY = 14,
-    ITEM_LOCKED_AGAINST_DOWNLOADS = 15,
-    ITEM_NAME_IN_USE = 16,
-    FOLDER_NOT_EMPTY = 17,
-    LEGACY_PACKAGE_DOWNLOAD_DISABLED = 18,
-    NETWORK_ERROR = 19,
-    PACKAGE_DOWNLOAD_DISABLED = 20,
-    PACKAGE_UPLOAD_DISABLED = 21,
-    LEGACY_FUSE_PACKAGE_NEEDS_CONVERSION = 22,
-    PARENT_ITEM_DELETED = 23,
-    TREE_LOOP_ERROR = 24,
-    TREE_LOOP_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 25,
-    PERMISSION_ERROR = 26,
-    QUOTA_EXCEEDED = 27,
-    QUOTA_EXCEEDED_FOR_FREE_USER = 28,
-    RETRY_AFTER = 29,
-    TOO_LARGE = 30,
-    TOO_LARGE_FOR_FREE_USER = 31,
-    TRANSITION_FOLDER_TO_PACKAGE_NOT_ALLOWED = 32,
-    TRANSITION_PACKAGE_TO_FOLDER_NOT_ALLOWED = 33,
-    UNKNOWN = 34,
-    UNSUPPORTED_NAME = 35,
-    UNSUPPORTED_TYPE = 36,
-    WEB_ONLY_DOCUMENT = 37,
-    ITEM_NOT_READY = 38,
-    VERSION_MISMATCH_AFTER_LOCAL_EDIT_OF_LOCKED_FILE = 39,
-    DOWNLOAD_ERROR_UNKNOWN = 40,
-    HD_CAP_REACHED = 41,
-    PERMISSION_ERROR_EXCLUSIVE_FILE_HANDLE = 42,
-    CONNECTION_ERROR = 43,
-    OFFLINE = 44,
-    TIMEOUT = 45,
-    UNEXPECTED_SIZE = 46,
-    PERMISSION_ERROR_FORBIDDEN_BY_SHIELD_CLASSIFICATION_POLICY = 47,
-    PERMISSION_ERROR_FORBIDDEN_BY_SHIELD_MALICIOUS_CONTENT_POLICY = 48,
-    PERMISSION_ERROR_FORBIDDEN_BY_UNKNOWN_POLICY = 49,
-    SHIELD_CLASSIFICATION_POLICY_MOVE_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 50,
-    SHIELD_CLASSIFICATION_POLICY_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 51,
-    SHIELD_MALICIOUS_POLICY_MOVE_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 52,
-    SHIELD_MALICIOUS_POLICY_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 53,
-    UNKNOWN_POLICY_MOVE_RECOVERY_FAILURE_OPEN_FILE_HANDLE = 54,
-    UNKNOWN_POLICY_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 55,
-    COPY_FORBIDDEN_BY_SHIELD_CLASSIFICATION_POLICY = 56,
-    COPY_FORBIDDEN_BY_SHIELD_MALICIOUS_POLICY = 57,
-    COPY_FORBIDDEN_BY_UNKNOWN_POLICY = 58,
-    GSUITE_LOCAL_CREATE_EDIT_FORBIDDEN = 59,
-    UNSUPPORTED_ITEM_LOCAL_CREATE_EDIT_FORBIDDEN = 60,
-    INFORMATION_BARRIER_POLICY = 61,
-    INFORMATION_BARRIER_POLICY_CANNOT_UPLOAD_ITEM = 62,
-    INFORMATION_BARRIER_POLICY_CANNOT_COPY_ITEM = 63,
-    INFORMATION_BARRIER_POLICY_MOVE_RECOVERY_FAILURE_SOURCE_PARENT_DELETED = 64,
-    GSUITE_LOCAL_RENAME_FORBIDDEN = 65,
-    UNSUPPORTED_ITEM_LOCAL_RENAME_FORBIDDEN = 66,
-    USER_CONSENT_REQUIRED_TO_DELETE_ITEM = 67,
-    USER_CONSENT_REQUIRED_TO_MOVE_ITEM = 68,
-    MOVE_LARGE_FOLDER_REJECTION_FAILED_OPEN_FILE_HANDLE = 69,
-    MOVE_LARGE_FOLDER_REJECTION_FAILED_SOURCE_PARENT_DELETED = 70,
-    MOVE_LARGE_FOLDER_REJECTION_FAILED = 71,
-    MOVE_REJECTION_FAILED_OPEN_FILE_HANDLE = 72,
-    MOVE_REJECTION_FAILED_SOURCE_PARENT_DELETED = 73,
-    MOVE_REJECTION_FAILED = 74,
-    FOLDER_REDIRECTION_REMOTE_OP_DENIED = 75,
-    USER_CONSENT_REQUIRED_TO_UPLOAD_LARGE_FILE = 76,
-    LARGE_FILE_UPLOAD_DECLINED = 77,
+    None = 0,
+    PermissionErrorCannotMoveItem = 1,
+    ReadonlyMoveRecoveryFailureOpenFileHandle = 2,
+    ReadonlyMoveRecoveryFailureSourceParentDeleted = 3,
+    PermissionErrorCannotRenameItem = 4,
+    ReadonlyRenameRecoveryFailureOpenFileHandle = 5,
+    ReadonlyEditRecoveryFailureOpenFileHandle = 6,
+    PermissionErrorCannotUploadItem = 7,
+    AccessExceptionEKM = 8,
+    CannotMakeCollaboratedSubfolderPrivate = 9,
+    CannotMakeCollaboratedSubfolderPrivateMoveRecoveryFailureSourceParentDeleted = 10,
+    DependencyFailed = 11,
+    ItemDeleted = 12,
+    ItemLocked = 13,
+    ItemLockedLocally = 14,
+    ItemLockedAgainstDownloads = 15,
+    ItemNameInUse = 16,
+    FolderNotEmpty = 17,
+    LegacyPackageDownloadDisabled = 18,
+    NetworkError = 19,
+    PackageDownloadDisabled = 20,
+    PackageUploadDisabled = 21,
+    LegacyPackageNeedsConversion = 22,
+    ParentItemDeleted = 23,
+    TreeLoop = 24,
+    TreeLoopMoveRecoveryFailureSourceParentDeleted = 25,
+    PermissionError = 26,
+    QuotaExceeded = 27,
+    QuotaExceededForFreeUser = 28,
+    RetryAfter = 29,
+    TooLarge = 30,
+    TooLargeForFreeUser = 31,
+    TransitionFolderToPackageNotAllowed = 32,
+    TransitionPackageToFolderNotAllowed = 33,
+    Unknown = 34,
+    UnsupportedName = 35,
+    UnsupportedType = 36,
+    WebOnlyDocument = 37,
+    ItemNotReady = 38,
+    VersionMismatchAfterLocalEditOfLockedFile = 39,
+    DownloadErrorUnknown = 40,
+    HDCapReached = 41,
+    PermissionErrorExclusiveFileHandle = 42,
+    ConnectionError = 43,
+    Offline = 44,
+    Timeout = 45,
+    UnexpectedSize = 46,
+    PermissionErrorForbiddenByShieldClassificationPolicy = 47,
+    PermissionErrorForbiddenByShieldMaliciousContentPolicy = 48,
+    PermissionErrorForbiddenByUnknownPolicy = 49,
+    ShieldClassificationPolicyMoveRecoveryFailureOpenFileHandle = 50,
+    ShieldClassificationPolicyMoveRecoveryFailureSourceParentDeleted = 51,
+    ShieldMaliciousPolicyMoveRecoveryFailureOpenFileHandle = 52,
+    ShieldMaliciousPolicyMoveRecoveryFailureSourceParentDeleted = 53,
+    UnknownPolicyMoveRecoveryFailureOpenFileHandle = 54,
+    UnknownPolicyMoveRecoveryFailureSourceParentDeleted = 55,
+    CopyForbiddenByShieldClassificationPolicy = 56,
+    CopyForbiddenByShieldMaliciousPolicy = 57,
+    CopyForbiddenByUnknownPolicy = 58,
+    GSuiteLocalCreateEditForbidden = 59,
+    UnsupportedItemLocalCreateEditForbidden = 60,
+    InformationBarrierPolicy = 61,
+    InformationBarrierPolicyCannotUploadItem = 62,
+    InformationBarrierPolicyCannotCopyItem = 63,
+    InformationBarrierPolicyMoveRecoveryFailureSourceParentDeleted = 64,
+    GSuiteLocalRenameForbidden = 65,
+    UnsupportedItemLocalRenameForbidden = 66,
+    UserConsentRequiredToDeleteItem = 67,
+    UserConsentRequiredToMoveItem = 68,
+    MoveLargeFolderRejectionFailedOpenFileHandle = 69,
+    MoveLargeFolderRejectionFailedSourceParentDeleted = 70,
+    MoveLargeFolderRejectionFailed = 71,
+    MoveRejectionFailedOpenFileHandle = 72,
+    MoveRejectionFailedSourceParentDeleted = 73,
+    MoveRejectionFailed = 74,
+    FolderRedirectionRemoteOpDenied = 75,
+    UserConsentRequiredToUploadLargeFile = 76,
+    LargeFileUploadDeclined = 77,
   }
   
   /// <summary>
-  /// SUCCESS is 0, so a result that was never assigned reads as success.
+  /// Success is 0, so a result that was never assigned reads as success.
   /// </summary>
   public enum MilarenItemRequestReturnCode
   {
-    SUCCESS = 0,
-    ERR_OFFLINE = 1,
+    Success = 0,
+    ErrOffline = 1,
     /// <summary>
-    /// ERR_TIMEOUT is 2 here, 3 in EnsureItemFetchReturnCode and 5 in FolderChildrenReturnCode. The
+    /// ErrTimeout is 2 here, 3 in ShellReturnCode and 5 in FolderChildrenReturnCode. The
     /// three return-code enums are not interchangeable by value.
     /// </summary>
-    ERR_TIMEOUT = 2,
-    ERR_OTHER = 3,
+    ErrTimeout = 2,
+    ErrOther = 3,
   }
   
   /// <summary>
-  /// Unlike MilarenItemRequestReturnCode, this enum has ERR_INVALID_ID, ERR_WEB_ONLY_DOCUMENT and
-  /// ERR_BAD_NAME, so ERR_OTHER moves to 6.
+  /// Unlike MilarenItemRequestReturnCode, this enum has ErrInvalidId, ErrWebOnlyDocument and
+  /// ErrBadName, so ErrOther moves to 6.
   /// </summary>
-  public enum EnsureItemFetchReturnCode
+  public enum ShellReturnCode
   {
-    SUCCESS = 0,
-    ERR_OFFLINE = 1,
-    ERR_INVALID_ID = 2,
-    ERR_TIMEOUT = 3,
-    ERR_WEB_ONLY_DOCUMENT = 4,
-    ERR_BAD_NAME = 5,
-    ERR_OTHER = 6,
+    Success = 0,
+    ErrOffline = 1,
+    ErrInvalidId = 2,
+    ErrTimeout = 3,
+    ErrWebOnlyDocument = 4,
+    ErrBadName = 5,
+    ErrOther = 6,
   }
   
   public enum FileSystem
   {
-    LOCAL = 0,
-    MILAREN = 1,
+    Local = 0,
+    Milaren = 1,
   }
   
   public enum FolderChildrenReturnCode
   {
-    SUCCESS = 0,
-    ERR_OFFLINE = 1,
-    ERR_OTHER = 2,
-    ITEM_DELETED = 3,
-    ITEM_NOT_FOUND = 4,
-    ERR_TIMEOUT = 5,
-    FOLDER_NOT_FETCHED = 6,
+    Success = 0,
+    ErrOffline = 1,
+    ErrOther = 2,
+    ItemDeleted = 3,
+    ItemNotFound = 4,
+    ErrTimeout = 5,
+    FolderNotFetched = 6,
   }
   
   /// <summary>
-  /// MIXED sits between the other two values in number only. No ordering rule is implied by it.
+  /// Mixed sits between the other two values in number only. No ordering rule is implied by it.
   /// </summary>
   public enum HiddenState
   {
-    UNHIDDEN = 0,
-    MIXED = 1,
-    HIDDEN = 2,
+    NotHidden = 0,
+    Mixed = 1,
+    Hidden = 2,
   }
   
   public enum ItemInfoErrorCode
   {
-    NONE = 0,
-    INVALID_ITEM = 1,
+    None = 0,
+    InvalidItem = 1,
   }
   
   /// <summary>
-  /// The default value 0 is FILE, so an unset type reads as a file.
+  /// The default value 0 is File, so an unset type reads as a file.
   /// </summary>
   public enum ItemType
   {
-    FILE = 0,
-    FOLDER = 1,
-    LEGACY_FUSE_PACKAGE = 2,
-    MAC_PACKAGE = 3,
+    File = 0,
+    Folder = 1,
+    Legacy_Package = 2,
+    Package = 3,
   }
   
   public enum KnownFolderSyncErrorCode
   {
-    NONE = 0,
-    MIGRATION_INTERRUPTED = 1,
-    CLAIM_FAILED = 2,
-    FOLDER_CREATION_FAILED = 3,
-    POLLING_TIMEOUT = 4,
+    None = 0,
+    MigrationInterrupted = 1,
+    ClaimFailed = 2,
+    FolderCreationFailed = 3,
+    PollingTimeout = 4,
   }
   
   /// <summary>
-  /// There is no "none" member, so a zero value always reads as EXTERNAL_DRIVE. Only read this when
-  /// the state is UNAVAILABLE.
+  /// There is no "none" member, so a zero value always reads as ExternalDrive. Only read this when
+  /// the state is Unavailable.
   /// </summary>
   public enum KnownFolderSyncUnavailableReason
   {
-    EXTERNAL_DRIVE = 0,
+    ExternalDrive = 0,
   }
 
   /// <summary>
-  /// The default value 0 reads as UNAVAILABLE.
+  /// The default value 0 reads as Unavailable.
   /// </summary>
   public enum KnownFolderSyncState
   {
-    UNAVAILABLE = 0,
-    AVAILABLE = 1,
-    MIGRATING = 2,
-    REDIRECTED = 3,
-    ERROR = 4,
+    Unavailable = 0,
+    Available = 1,
+    Migrating = 2,
+    Redirected = 3,
+    Error = 4,
   }
 
   /// <summary>
@@ -332,40 +336,97 @@ namespace BelleLin
     /// <summary>
     /// Auto provisioning with deep link to office app.
     /// </summary>
-    AUTO_PROVISIONING_WITH_DEEP_LINK_TO_OFFICE_APPLICATION = 0,
+    AutoProvisioning = 0,
     /// <summary>
     /// Wait for user to open office file
     /// </summary>
-    AUTO_PROVISIONING_WITH_MANUAL_FOLLOW_UP_REQUIRED = 1,
+    AutoProvisioningWithManualFollowUpRequired = 1,
     /// <summary>
     /// None
     /// </summary>
-    NONE = 2,
+    None = 2,
   }
   
   public enum ApplicationStatus
   {
-    IDLE = 0,
-    BUSY = 1,
+    Idle = 0,
+    Busy = 1,
   }
   
   /// <summary>
-  /// LOGGED_IN is 0, so a status that was never set reads as logged in, not logged out.
+  /// LoggedIn is 0, so a status that was never set reads as logged in, not logged out.
   /// </summary>
   public enum LoginStatus
   {
-    LOGGED_IN = 0,
-    LOGGED_OUT = 1,
+    LoggedIn = 0,
+    LoggedOut = 1,
   }
   
   /// <summary>
-  /// The default value 0 reads as a plain QUIT.
+  /// The default value 0 reads as a plain Quit.
   /// </summary>
   public enum QuitReason
   {
-    QUIT = 0,
-    LOGOUT = 1,
-    PRESERVE_AND_LOGOUT = 2,
-    RESTART = 3,
+    Quit = 0,
+    Logout = 1,
+    PreserveAndLogout = 2,
+    Restart = 3,
+  }
+
+  public enum OnlineStatus
+  {
+    Online = 0,
+    Offline = 1,
+  }
+
+  public enum SendFeedbackStatus
+  {
+    kCompressing = 0,
+    kSending = 1,
+    kComplete = 2,
+    kErrOffline = 3,
+    kErrOther = 4,
+  }
+
+  /// <summary>
+  /// The engine also sends a member's name as the "failure_reason" of a ShareFailed prompt, so
+  /// the names cross the link there as well as the numbers.
+  /// </summary>
+  public enum ShareFailureReason
+  {
+    ShareFailedError = 0,
+    NetworkError = 1,
+    BlockedApiVersion = 2,
+    ItemNotAvailable = 3,
+    UnexpectedError = 4,
+    WebView2NotAvailable = 5,
+    WebView2Failed = 6,
+    NoInternetConnection = 7,
+    UnknownError = 8,
+  }
+
+  public enum PopoverNotificationType
+  {
+    Canvas = 0,
+    CanvasFollowUp = 1,
+    CoAuthOnboarding = 2,
+    CoAuthOnboardingFollowUp = 3,
+    HideUnhide = 4,
+    SendToSign = 5,
+    Thumbnails = 6,
+    Discoverability = 7,
+    CloudFiles = 8,
+    Share = 9,
+    AXCenterInWeb = 10,
+  }
+
+  public enum OpenAXCenterEntryPoint
+  {
+    Context = 0,
+  }
+
+  public enum OpenAXCenterPromptType
+  {
+    Summary = 0,
   }
 }

@@ -8,10 +8,10 @@ namespace BelleLin
   /// </summary>
   public enum RecentInteractionType
   {
-    PREVIEW = 0,
-    UPLOAD = 1,
-    COMMENT = 2,
-    OPEN = 3,
-    MODIFY = 4,
+    Preview = 0,
+    Upload = 1,
+    Comment = 2,
+    Open = 3,
+    Modify = 4,
   }
 }

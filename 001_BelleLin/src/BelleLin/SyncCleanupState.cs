@@ -12,8 +12,9 @@ using Thrift.Transport;
 namespace BelleLin
 {
   public enum SyncCleanupState {
-    CLEANING,
-    DONE,
-    DONE_WITH_LEFTOVERS
+    kCleaning,
+    kDone,
+    kDoneWithLeftovers,
+    InProgress = kCleaning
   }
 }

@@ -13,8 +13,8 @@ namespace BelleLin
 {
   public enum ThumbnailRequestReturnCode
   {
-    SUCCESS,
-    ERR_TIMEOUT,
-    ERR_OTHER
+    Success,
+    ErrTimeout,
+    ErrOther
   }
 }

@@ -8,6 +8,10 @@ namespace BelleLin
     {
         public partial class setSkipShareDialogOnCopySharedLink_args : Thrift.Protocol.TBase
         {
+            private bool _enabled;
+
+            public Isset __isset;
+
             /// <summary>
             /// Assigning through this setter marks the field as set, so false is still sent on the
             /// wire rather than left out.
@@ -251,6 +255,10 @@ namespace BelleLin
             /// Pairs with the getter above; enabled travels as field 1 of the args struct.
             /// </summary>
             void setSkipShareDialogOnCopySharedLink(bool enabled);
+        }
+
+        public interface Iface : ISync
+        {
         }
     }
 }
