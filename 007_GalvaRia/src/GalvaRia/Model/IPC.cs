@@ -1,6 +1,5 @@
-using BelleLin.SyncToUI;
-using BelleLin.UIToSync;
-using GalvaRia.Model.Feedback;
+using static BelleLin.SyncToUI;
+using static GalvaRia.Model.Feedback;
 using Shared;
 using Shared.UI;
 using System;
