@@ -122,6 +122,9 @@ namespace Tests
                 ui.Answers["getStrings"] = new System.ComponentModel.InvalidEnumArgumentException();
                 Assert.Null(client.GetStrings(new List<StringID> { StringID.ConfirmationPromptMove }));
                 ui.Next("getStrings");
+                ui.Answers["onlineStatus"] = new System.ComponentModel.InvalidEnumArgumentException();
+                client.OnlineStatus((OnlineStatus)9);
+                Assert.Equal((OnlineStatus)9, ui.Next("onlineStatus")[0]);
                 Assert.Equal(3, client.ShowPrompt(PromptType.Login, new Dictionary<string, string>()));
             }
         }

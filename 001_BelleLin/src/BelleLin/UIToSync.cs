@@ -1515,6 +1515,15 @@ namespace BelleLin {
         {
           return false;
         }
+        catch (TProtocolException)
+        {
+          return false;
+        }
+        catch (Exception ex)
+        {
+          Console.Error.WriteLine("Error occurred in processor:");
+          Console.Error.WriteLine(ex.ToString());
+        }
         return true;
       }
 

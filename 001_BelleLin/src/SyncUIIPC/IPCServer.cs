@@ -19,6 +19,7 @@ namespace SyncUIIPC
         private readonly TProcessor processor;
         private readonly TNamedPipeServerTransport listener;
         private readonly List<TTransport> connections = new List<TTransport>();
+        private bool disposed;
 
         public IPCServer(string pipeName, TProcessor processor)
         {
@@ -38,6 +39,7 @@ namespace SyncUIIPC
             listener.Close();
             lock (connections)
             {
+                disposed = true;
                 connections.ForEach(connection => connection.Close());
                 connections.Clear();
             }
@@ -45,11 +47,20 @@ namespace SyncUIIPC
 
         private void AcceptLoop()
         {
-            TTransport connection;
-            while ((connection = listener.Accept()) != null)
+            while (true)
             {
+                var connection = listener.Accept();
+                if (connection == null)
+                {
+                    return;
+                }
                 lock (connections)
                 {
+                    if (disposed)
+                    {
+                        connection.Close();
+                        return;
+                    }
                     connections.Add(connection);
                 }
                 new Thread(() => Serve(connection)) { IsBackground = true, Name = pipeName }.Start();
