@@ -3,7 +3,6 @@ namespace GalvaRia
     using System;
     using System.Media;
     using System.Windows;
-    using GalvaRia.IPCModel;
     using GalvaRia.Model;
     using GalvaRia.UI;
     using Shared;

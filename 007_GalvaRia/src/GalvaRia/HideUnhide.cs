@@ -1,7 +1,6 @@
 namespace GalvaRia
 {
     using System;
-    using GalvaRia.IPCModel;
     using GalvaRia.UI;
     using Shared;
 

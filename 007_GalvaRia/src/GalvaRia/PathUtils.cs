@@ -10,7 +10,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
-using Shared.TrayIcon;
 using static GalvaRia.Model.EngineFeatures;
 
 namespace GalvaRia

@@ -6,7 +6,6 @@ using GalvaRia.Model;
 using GalvaRia.Properties;
 
 using Shared;
-using Shared.Threading;
 using Shared.UI;
 
 using SyncUIIPC;

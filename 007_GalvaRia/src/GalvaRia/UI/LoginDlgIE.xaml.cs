@@ -4,7 +4,6 @@ using GalvaRia.Properties;
 using Shared;
 using Shared.Native;
 using Shared.UI;
-using Shared.UI.Interop;
 
 using System;
 using System.Collections.Generic;

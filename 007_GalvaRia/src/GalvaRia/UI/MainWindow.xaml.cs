@@ -1,11 +1,9 @@
 using GalvaRia.Model;
-using GalvaRia.ViewModel;
 
 using Shared;
 using Shared.Native.Shell32;
 using Shared.Native.User32;
 using NativeMethods = Shared.Native.User32.NativeMethods;
-using Shared.Notification;
 using Shared.UI;
 using System;
 using System.ComponentModel;

@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Windows.Documents;
-using Milaren.CloudFile.Module;
-using Milaren.InterProcessCommunication.GenericIPC;
 using Shared;
 using Shared.UI;
 using GalvaRia.Model;
 using GalvaRia.UI.AxCenter;
-using BelleLin.Common;
 using SyncUIIPC;
 using GalvaRia;
-using Shared.Configuration;
 
 namespace GalvaRia.UI
 {

@@ -8,7 +8,6 @@ using System.IO.Pipes;
 using System.Linq;
 using System.Windows;
 using GalvaRia.Properties;
-using GalvaRia.Update;
 using BelleLin;
 using GalvaRia.Model;
 using Shared;

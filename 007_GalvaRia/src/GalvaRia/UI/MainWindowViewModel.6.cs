@@ -11,12 +11,8 @@ using System.Windows.Interop;
 using System.Windows.Controls;
 using GalvaRia.Model;
 using GalvaRia.UI.AxCenter;
-using GalvaRia.Utility;
 using Shared;
-using Shared.IPC;
 using Shared.UI;
-using Shared.UI.Commands;
-using Shared.UI.DialogUtils;
 using Timer = System.Timers.Timer;
 
 namespace GalvaRia.UI {

@@ -7,7 +7,7 @@ using System.Windows.Media;
 using GalvaRia.Model;
 using GalvaRia.Properties;
 using Shared;
-using Shared.GlobalEvent;
+using static Shared.GlobalEvent;
 using Shared.UI;
 
 namespace GalvaRia.UI

@@ -1,4 +1,3 @@
-using Shared.Model;
 using Shared.UI;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
