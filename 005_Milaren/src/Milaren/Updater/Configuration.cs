@@ -3,7 +3,7 @@ using System.IO;
 
 using Shared;
 
-namespace Milaren.Updater
+namespace Milaren.Updater.Common
 {
     public static class Configuration
     {
@@ -163,6 +163,60 @@ namespace Milaren.Updater
             get
             {
                 return Path.Combine(AutoUpdaterDataRootDirectory, "Installer");
+            }
+        }
+
+        public static string LogsDirectory
+        {
+            get
+            {
+                // The same folder Logger gives log4net as LogsDir.
+                return Path.Combine(AutoUpdaterDataRootDirectory, "Logs");
+            }
+        }
+
+        /// <summary>
+        /// The folder this service runs from, which also holds milaren.exe and the installer
+        /// helper's files.
+        /// </summary>
+        public static string ExeDirectory
+        {
+            get
+            {
+                return AppDomain.CurrentDomain.BaseDirectory;
+            }
+        }
+
+        public static bool RunningInCloudFilesMode
+        {
+            get
+            {
+                return RegistryUtils.GetLocalMachineBool("RunningInCloudFilesMode", false);
+            }
+        }
+
+        public static int AutoUpdateProcessWatcherWaitTime
+        {
+            get
+            {
+                // Seconds the engine watcher waits after a download before it looks for milaren.exe.
+                return RegistryUtils.GetLocalMachineInt("AutoUpdateProcessWatcherWaitTime", 300);
+            }
+        }
+
+        /// <summary>
+        /// Set when the update is installed without the engine having been running, so the
+        /// installer helper leaves it stopped afterwards.
+        /// </summary>
+        public static bool AutoUpdateNoRelaunch
+        {
+            get
+            {
+                return RegistryUtils.GetLocalMachineBool("AutoUpdateNoRelaunch", false);
+            }
+            set
+            {
+                RegistryUtils.SetLocalMachineBool("AutoUpdateNoRelaunch", value, false);
             }
         }
     }

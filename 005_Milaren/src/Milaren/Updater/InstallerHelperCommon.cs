@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 
-namespace Milaren.Updater
+namespace Milaren.Updater.Common
 {
     public static class InstallerHelperCommon
     {

@@ -4,6 +4,7 @@ using System.IO;
 
 using log4net;
 using log4net.Config;
+using Milaren.Updater.Common;
 
 namespace Milaren.Updater
 {

@@ -3,7 +3,7 @@ using System;
 using Shared.Native.AdvAPI32;
 using Shared.Native.Kernel32;
 
-namespace Milaren.Updater
+namespace Milaren.Updater.Common
 {
     public static class Privileges
     {

@@ -2,6 +2,7 @@ using System;
 using Microsoft.Win32;
 using System.Text;
 using System.Security.Principal;
+using Shared;
 
 namespace Milaren.Updater
 {

@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using Milaren.Updater;
+using Milaren.Updater.Common;
 using Milaren.Desktop.UpdateService.Utilities.Net;
 
 namespace Milaren.Desktop.UpdateService
@@ -60,7 +61,7 @@ namespace Milaren.Desktop.UpdateService
         /// <param name="headers">A NULL terminated list of HTTP key/values</param>
         /// <returns>HTTP status code returned from POST request</returns>
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        private delegate int PostCallback(IntPtr context, string url, string payload, KeyValuePair[] headers);
+        internal delegate int PostCallback(IntPtr context, string url, string payload, KeyValuePair[] headers);
 
         /// <summary>
         /// Both callback delegates are held in fields of the static singleton so they stay
@@ -206,7 +207,7 @@ namespace Milaren.Desktop.UpdateService
         /// The field order is the native layout, Key then Value. A pair with both fields null marks
         /// the end of a list.
         /// </summary>
-        private struct KeyValuePair
+        internal struct KeyValuePair
         {
             public string Key;
             public string Value;
@@ -244,16 +245,41 @@ namespace Milaren.Desktop.UpdateService
             }
 
             // With applicationDataPath "C:\ProgramData" this gives
-            // "C:\ProgramData\Northwind\Northwind\Metrics\au_metrics.db". The delegates placed
-            // here are marshaled to native function pointers, which is why the field instances on
-            // the singleton must outlive this local struct.
+            // "C:\ProgramData\Northwind\Northwind\Metrics\au_metrics.db".
+            Init(Configuration.DeviceID, "YOUR_APPLICATION_ID", Configuration.CurrentVersion.ToString(),
+                "https://client-log.example/index.php?rm=gen204_sync_record",
+                string.Format("{0}\\{1}\\{2}\\Metrics\\au_metrics.db", applicationDataPath, "Northwind", "Northwind"), null);
+        }
+
+        /// <summary>
+        /// Initialize the metrics collector for the given device, application, endpoint and
+        /// database path. A null postCallback posts through PostCallbackImpl.
+        /// </summary>
+        /// <returns>True if the library was initialized</returns>
+        internal static bool Init(string deviceId, string applicationId, string applicationVersion, string metricCollectionUrl, string metricDataPath, PostCallback postCallback)
+        {
+            if (!Enabled)
+            {
+                Logger.Info("Metrics collector disabled");
+                return false;
+            }
+
+            // A caller's callback is held on the singleton as well, for the reason given at
+            // logCallback.
+            if (postCallback != null)
+            {
+                Instance.postCallback = postCallback;
+            }
+
+            // The delegates placed here are marshaled to native function pointers, which is why
+            // the field instances on the singleton must outlive this local struct.
             var config = new MetricsConfiguration
             {
-                DeviceID = Configuration.DeviceID,                                                                       // Unique device identifier to be provided by Client
-                ApplicationID = "YOUR_APPLICATION_ID",                                                                   // Application identifier
-                ApplicationVersion = Configuration.CurrentVersion.ToString(),                                         // Version of service/client
-                MetricCollectionURL = "https://client-log.example/index.php?rm=gen204_sync_record",                   // Collection endpoint
-                MetricDataPath = string.Format("{0}\\{1}\\{2}\\Metrics\\au_metrics.db", applicationDataPath, "Northwind", "Northwind"), // Path to private data
+                DeviceID = deviceId,                                                                                     // Unique device identifier to be provided by Client
+                ApplicationID = applicationId,                                                                           // Application identifier
+                ApplicationVersion = applicationVersion,                                                                 // Version of service/client
+                MetricCollectionURL = metricCollectionUrl,                                                               // Collection endpoint
+                MetricDataPath = metricDataPath,                                                                         // Path to private data
                 PostCallback = Instance.postCallback,                                                                    // Callbacks to implement in C#
                 LogCallback = Instance.logCallback,
                 Context = IntPtr.Zero,                                                                                   // Anything frequently needed by above callbacks (i.e. logger)
@@ -270,6 +296,7 @@ namespace Milaren.Desktop.UpdateService
             {
                 Logger.Error("Failed to initialize metrics collector - error: {0}", ret);
             }
+            return ret == 0;
         }
 
         /// <summary>

@@ -20,8 +20,9 @@ namespace Milaren.Updater.Common
 
 		private static string OSVersion()
 		{
-			// Versions before 6.1 leave the OS field empty.
-			if (Environment.OSVersion.Version.Major < 6 || (Environment.OSVersion.Version.Major == 6 && Environment.OSVersion.Version.Minor == 0))
+			// Versions before 6.1 leave the OS field empty, as does a system that is not Windows
+			// and has no kernel32.dll.
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT || Environment.OSVersion.Version.Major < 6 || (Environment.OSVersion.Version.Major == 6 && Environment.OSVersion.Version.Minor == 0))
 			{
 				return string.Empty;
 			}
