@@ -37,7 +37,7 @@ namespace Milaren.Updater
             {
                 Logger.Info("CreateEnvironmentBlock - primary token: {0}", hUserToken);
 
-                envBlockCreated = NativeMethods.CreateEnvironmentBlock(out hEnvBlock, hUserToken, false);
+                envBlockCreated = Shared.Native.UserEnv.NativeMethods.CreateEnvironmentBlock(out hEnvBlock, hUserToken, false);
 
                 if (envBlockCreated)
                 {
@@ -63,7 +63,7 @@ namespace Milaren.Updater
 
                     uint dwCreationFlag = 0x08000000 | 0x00000400 | 0x00000020;
 
-                    bool res = NativeMethods.CreateProcessAsUser(
+                    bool res = Shared.Native.AdvAPI32.NativeMethods.CreateProcessAsUser(
                         hUserToken,
                         fileName,
                         commandLine,
@@ -103,12 +103,12 @@ namespace Milaren.Updater
                 {
                     Logger.Info("DestroyEnvironmentBlock");
 
-                    NativeMethods.DestroyEnvironmentBlock(hEnvBlock);
+                    Shared.Native.UserEnv.NativeMethods.DestroyEnvironmentBlock(hEnvBlock);
                 }
 
                 // The primary token from GetUserToken is owned here and closed on every path after
                 // it was obtained.
-                NativeMethods.CloseHandle(hUserToken);
+                Shared.Native.Kernel32.NativeMethods.CloseHandle(hUserToken);
             }
 
             return false;
@@ -123,7 +123,7 @@ namespace Milaren.Updater
             IntPtr hImpersonationToken = IntPtr.Zero;
 
             // Get the user token for the specified session ID...
-            if (!NativeMethods.WTSQueryUserToken(sessionId, out hImpersonationToken))
+            if (!Shared.Native.WTSAPI32.NativeMethods.WTSQueryUserToken(sessionId, out hImpersonationToken))
             {
                 int error = Marshal.GetLastWin32Error();
 
@@ -136,14 +136,14 @@ namespace Milaren.Updater
                     IntPtr buffer = IntPtr.Zero;
                     uint bytesReturned = 0;
 
-                    if (NativeMethods.WTSQuerySessionInformation(IntPtr.Zero, sessionId, WTS_INFO_CLASS.WTSSessionInfoEx, out buffer, out bytesReturned))
+                    if (Shared.Native.WTSAPI32.NativeMethods.WTSQuerySessionInformation(IntPtr.Zero, sessionId, WTS_INFO_CLASS.WTSSessionInfoEx, out buffer, out bytesReturned))
                     {
                         WTSINFOEX data = (WTSINFOEX)Marshal.PtrToStructure(buffer, typeof(WTSINFOEX));
 
                         Logger.Info("Session state is: {0}, flags are: {1}", data.Data.WTSInfoExLevel1.SessionState, data.Data.WTSInfoExLevel1.SessionFlags);
                     }
 
-                    NativeMethods.WTSFreeMemory(buffer);
+                    Shared.Native.WTSAPI32.NativeMethods.WTSFreeMemory(buffer);
                 }
 
                 return IntPtr.Zero;
@@ -154,7 +154,7 @@ namespace Milaren.Updater
 
             // CreateProcessAsUser needs a primary token, so the user's token is duplicated as
             // TokenPrimary.
-            if (!NativeMethods.DuplicateTokenEx(
+            if (!Shared.Native.AdvAPI32.NativeMethods.DuplicateTokenEx(
                 hImpersonationToken,
                 0xF01FFu,
                 IntPtr.Zero,
