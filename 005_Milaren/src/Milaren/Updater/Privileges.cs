@@ -2,7 +2,7 @@ using System;
 
 using Shared.Native.AdvAPI32;
 
-namespace Milaren.Updater
+namespace Milaren.Updater.Common
 {
     public static class Privileges
     {
