@@ -5,6 +5,11 @@ namespace GalvaRia
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
 
+    /// <summary> A read-only view of an observable collection; covariant, so a collection of a derived item type serves as one of its base. </summary>
+    public interface IObservableCollection<out T> : IReadOnlyList<T>, System.Collections.Specialized.INotifyCollectionChanged
+    {
+    }
+
     public class ObservableCollectionEx<T> : ObservableCollection<T>, IObservableCollection<T>
     {
         public ObservableCollectionEx()

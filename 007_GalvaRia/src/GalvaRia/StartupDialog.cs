@@ -330,8 +330,8 @@ namespace GalvaRia
                 SingletonDialog<CoauthOnboardingNotificationDlg>.Close();
 
                 var trigger = onStartup ?
-                    CoauthOnboardingTrigger.FTUX :
-                    CoauthOnboardingTrigger.SystemTray;
+                    CoauthOnboardingTrigger.Startup :
+                    CoauthOnboardingTrigger.FileClose;
 
                 CoauthOnboardingNotificationDlg dialog = SingletonDialog<CoauthOnboardingNotificationDlg>.Dialog();
 

@@ -32,7 +32,7 @@ namespace GalvaRia.Model {
         Func<string> lastUsedLoginFlowCallback;
         Action<ApplicationStatus> applicationStatusCallback;
         Action<ProblemItemCount> problemItemsChangedCallback;
-        Func<Feedback.Reason, Feedback.Feedback> requestFeedbackCallback;
+        Func<Feedback.Reason, Feedback> requestFeedbackCallback;
         Action<FeedbackStatus> sendFeedbackStatusCallback;
         Action<NotificationType, Dictionary<string, string>> showNotificationCallback;
         Action<PromptType, Dictionary<string, string>, int> showPromptCallback;
@@ -212,7 +212,7 @@ namespace GalvaRia.Model {
             }
         }
 
-        internal static Func<Feedback.Reason, Feedback.Feedback> RequestFeedbackCallback {
+        internal static Func<Feedback.Reason, Feedback> RequestFeedbackCallback {
             get {
                 lock (Instance.callbackLocker) {
                     return Instance.requestFeedbackCallback;
@@ -740,7 +740,7 @@ namespace GalvaRia.Model {
             if (callback != null) {
                 var lReason = Feedback.Enums.Convert(reason);
                 Logger.Info($"dispatch reason: {lReason}");
-                var feedback = SafeUIDispatcher.Invoke(callback, [lReason]) as Feedback.Feedback;
+                var feedback = SafeUIDispatcher.Invoke(callback, [lReason]) as Feedback;
                 if (feedback != null) {
                     Logger.Info($"Return send logs: {feedback.SendLogs}, preserved items: {feedback.PreserveUnsyncedItems}, reset: {feedback.Reset}, logout: {feedback.Logout}");
                     // PreserveUnsyncedItems travels to the engine as CheckboxChecked.
@@ -1371,7 +1371,7 @@ namespace GalvaRia.Model {
             return item;
         }
 
-        internal static void SendFeedback(Feedback.Feedback feedback) {
+        internal static void SendFeedback(Feedback feedback) {
             Logger.Info($"reset: {feedback.Reset}, send logs: {feedback.SendLogs}, preserved unsynced items: {feedback.PreserveUnsyncedItems}");
             Instance.syncClient?.SendFeedback(new BelleLin.Feedback {
                 SendLogs = feedback.SendLogs,

@@ -6,6 +6,8 @@ using Shared.UI;
 
 namespace GalvaRia.UI
 {
+    internal enum CloudFilesPage { WhatsNew, NewIcons, AccessIndividualFilesOffline, SeeDownloadProgress }
+
     /// <summary>
     /// Drives a four-page tour; page order is fixed by the list built in the constructor.
     /// </summary>

@@ -6,6 +6,11 @@ using Shared;
 
 namespace GalvaRia.UI
 {
+    internal enum CoauthOnboardingStep { FirstStep, SecondStep }
+
+    /// <summary> What opened the co-authoring onboarding: the start-up sequence or the closing of an Office file. </summary>
+    internal enum CoauthOnboardingTrigger { Startup, FileClose }
+
     /// <summary>
     /// One row of a step: image resource name, header and a description that is empty by default.
     /// </summary>

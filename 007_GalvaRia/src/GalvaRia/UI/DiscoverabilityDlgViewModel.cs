@@ -9,6 +9,8 @@ using AppBarEdge = Shared.Native.Shell32.AppBarEdge;
 
 namespace GalvaRia.UI
 {
+    internal enum DiscoverabilityPage { EasyAccess, Search, ViewProgress }
+
     /// <summary>
     /// This class acts as the ViewModel in the MVVM design pattern for DiscoverabilityDlg.
     /// </summary>

@@ -9,6 +9,8 @@ using Shared.UI;
 
 namespace GalvaRia.UI
 {
+    internal enum FTUXPage { Explorer, Shortcut, AITools }
+
     /// <summary>
     /// This class holds data for FTUXDlg to bind XAML controls' values to it.
     /// </summary>

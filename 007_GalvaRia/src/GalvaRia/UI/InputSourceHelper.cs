@@ -3,6 +3,9 @@ using System.Windows.Controls;
 
 namespace GalvaRia.UI
 {
+    /// <summary> Where a user action came from; the names are the command parameters the views pass. </summary>
+    internal enum InputSource { Keyboard, ContextMenu, DoubleClick, Sidebar, Banner }
+
     internal static class InputSourceHelper
     {
         /// <summary>

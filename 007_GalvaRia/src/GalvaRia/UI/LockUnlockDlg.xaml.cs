@@ -1,5 +1,6 @@
 using System;
 using Shared;
+using GalvaRia.Model;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

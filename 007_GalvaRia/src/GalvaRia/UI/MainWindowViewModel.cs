@@ -12,6 +12,8 @@ using Shared.UI;
 
 namespace GalvaRia.UI
 {
+    internal enum MainWindowTab { Search, Transfers }
+
     /// <summary>
     /// The view model for the main window.
     /// </summary>

@@ -4,6 +4,9 @@ using System.Windows.Controls;
 
 namespace GalvaRia.UI.Components
 {
+    /// <summary> A button look; each member names its theme file under UI/Components/Themes. </summary>
+    public enum Variant { LightStandard }
+
     public class Win11Button : Button
     {
         public static readonly DependencyProperty VariantProperty =
