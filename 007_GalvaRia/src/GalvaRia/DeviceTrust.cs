@@ -15,6 +15,11 @@ namespace GalvaRia
         private const string PostureCheckDLLPath = "..\\PostureCheck.dll";
 
         /// <summary>
+        /// Log levels of the posture check library.
+        /// </summary>
+        private enum PostureLoglevel { ERROR, WARNING, DEBUG, TRACE }
+
+        /// <summary>
         /// Logger callback.
         /// </summary>
         /// <param name="logLevel">Log level.</param>

@@ -110,14 +110,14 @@ namespace GalvaRia
             Logger.Info($"uninstall: {uninstall}");
             if (uninstall)
             {
-                uninstallRalleLinSuccess = SafeUIDispatcher.Listen(AutoUpdate.Event.UninstallRalleLinSuccess,
+                uninstallRalleLinSuccess = SafeUIDispatcher.Listen(GlobalEventNames.SylaRioUninstallRalleLinSuccess,
                     () =>
                     {
                         SendMetric("UNINSTALL_COMPLETED");
                         CleanupRalleLin();
                     }
                 );
-                uninstallRalleLinFailure = SafeUIDispatcher.Listen(AutoUpdate.Event.UninstallRalleLinFailed,
+                uninstallRalleLinFailure = SafeUIDispatcher.Listen(GlobalEventNames.SylaRioUninstallRalleLinFailed,
                     () =>
                     {
                         SendMetric("UNINSTALL_FAILED");
@@ -214,12 +214,12 @@ namespace GalvaRia
         internal static void UninstallRalleLin()
         #pragma warning restore IDE0051
         {
-            Logger.Info("Event: " + AutoUpdate.Event.UninstallRalleLin);
+            Logger.Info("Event: " + GlobalEventNames.SylaRioUninstallRalleLin);
             // A true result is taken to mean nobody was listening for the event, so the retry
             // dialog is shown rather than progress.
-            if (GlobalEvent.Set(AutoUpdate.Event.UninstallRalleLin) == true)
+            if (GlobalEvent.Set(GlobalEventNames.SylaRioUninstallRalleLin) == true)
             {
-                Logger.Warning($"Autoupdater was not listening - event: {AutoUpdate.Event.UninstallRalleLin}");
+                Logger.Warning($"Autoupdater was not listening - event: {GlobalEventNames.SylaRioUninstallRalleLin}");
                 SendMetric("UNINSTALL_FAILED_AUTOUPDATER_NOT_RESPONSIVE");
                 ShowUninstallRetry();
             }
@@ -384,8 +384,8 @@ namespace GalvaRia
         private static void ShowCleanupComplete(bool dirty)
         {
             ShowCleanup(dirty ?
-                LandeLinDlg.State.CleanupCompleteWithWarning :
-                LandeLinDlg.State.CleanupCompleteNoWarning
+                LandeLinDlg.State.CleanupCompleteDirty :
+                LandeLinDlg.State.CleanupComplete
             );
         }
 

@@ -177,7 +177,7 @@ namespace GalvaRia
                     return;
                 }
                 string sourceName = sourceNameValue as string;
-                string extension = Extensions.SafeGetExtension(sourceName);
+                string extension = Shared.Extensions.SafeGetExtension(sourceName);
                 ItemIdentifier.ItemType itemType = (ItemIdentifier.ItemType)itemTypeValue;
                 // For these extensions a MediumLarge request is served from the Medium image list
                 // instead.

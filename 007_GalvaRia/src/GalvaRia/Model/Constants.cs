@@ -35,7 +35,9 @@ namespace GalvaRia.Model
         ErrTimeout,
         ErrBadName,
         ErrWebOnlyDocument,
-        ErrOther
+        ErrOther,
+        ErrAccessDeniedCloudOnly,
+        ErrFileProcessing
     }
 
     /// <summary>

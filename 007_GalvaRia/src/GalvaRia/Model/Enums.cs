@@ -191,8 +191,8 @@ namespace GalvaRia.Model {
         case BelleLin.NotificationType.ShareLinkCompleted: return NotificationType.ShareLinkCompleted;
         case BelleLin.NotificationType.ReadonlyFailure: return NotificationType.ReadonlyFailure;
         case BelleLin.NotificationType.FSOpenFolderFailed: return NotificationType.FSOpenFolderFailed;
-        case BelleLin.NotificationType.CreateBoxnoteFailed: return NotificationType.CreateBoxnoteFailed;
-        case BelleLin.NotificationType.CreateBoxcanvasFailed: return NotificationType.CreateBoxcanvasFailed;
+        case BelleLin.NotificationType.CreateBoxnoteFailed: return NotificationType.CreateGartarixFailed;
+        case BelleLin.NotificationType.CreateBoxcanvasFailed: return NotificationType.CreateGarvolorFailed;
         case BelleLin.NotificationType.CannotOpenOffline: return NotificationType.CannotOpenOffline;
         case BelleLin.NotificationType.CannotOpenFolderOffline: return NotificationType.CannotOpenFolderOffline;
         case BelleLin.NotificationType.GenericDownloadFailedReachedHDCap: return NotificationType.GenericDownloadFailedReachedHDCap;
@@ -211,7 +211,7 @@ namespace GalvaRia.Model {
         case BelleLin.NotificationType.MarkForOfflineNotEnabled: return NotificationType.MarkForOfflineNotEnabled;
         case BelleLin.NotificationType.MarkForOfflineNotEnabledMultiItem: return NotificationType.MarkForOfflineNotEnabledMultiItem;
         case BelleLin.NotificationType.LogsSent: return NotificationType.LogsSent;
-        case BelleLin.NotificationType.SendToMilarenSignInitiated: return NotificationType.SendToMilarenSignInitiated;
+        case BelleLin.NotificationType.SendToMilarenSignInitiated: return NotificationType.SendToEvroRixInitiated;
         case BelleLin.NotificationType.HideItemInProgress: return NotificationType.HideItemInProgress;
         case BelleLin.NotificationType.HideItemCompleted: return NotificationType.HideItemCompleted;
         case BelleLin.NotificationType.HideItemFailed: return NotificationType.HideItemFailed;
@@ -221,7 +221,7 @@ namespace GalvaRia.Model {
         case BelleLin.NotificationType.HideItemFailedProblemItem: return NotificationType.HideItemFailedProblemItem;
         case BelleLin.NotificationType.HideItemMultipleFailedProblemItems: return NotificationType.HideItemMultipleFailedProblemItems;
         case BelleLin.NotificationType.CollaboratedSubfolderOwnershipChange: return NotificationType.CollaboratedSubfolderOwnershipChange;
-        case BelleLin.NotificationType.AskMilarenAiProblemItems: return NotificationType.AskMilarenAiProblemItems;
+        case BelleLin.NotificationType.AskMilarenAiProblemItems: return NotificationType.AskZalroTiaProblemItems;
         case BelleLin.NotificationType.HideUnhideFeatureReminder: return NotificationType.HideUnhideFeatureReminder;
         case BelleLin.NotificationType.FSOpenFoldersFailedAggregate: return NotificationType.FSOpenFoldersFailedAggregate;
         case BelleLin.NotificationType.LoginComplete: return NotificationType.LoginComplete;
@@ -264,7 +264,7 @@ namespace GalvaRia.Model {
         case BelleLin.PromptType.UserIdAndLoginChanged: return PromptType.UserIdAndLoginChanged;
         case BelleLin.PromptType.UnsyncedContentPreserved: return PromptType.UnsyncedContentPreserved;
         case BelleLin.PromptType.CoAuthOnboardingOnCloseFile: return PromptType.CoAuthOnboardingOnCloseFile;
-        case BelleLin.PromptType.SendToMilarenSignFailed: return PromptType.SendToMilarenSignFailed;
+        case BelleLin.PromptType.SendToMilarenSignFailed: return PromptType.SendToEvroRixFailed;
         case BelleLin.PromptType.OpeningDefaultBrowserFailed: return PromptType.OpeningDefaultBrowserFailed;
         case BelleLin.PromptType.OpenWithAppFailed: return PromptType.OpenWithAppFailed;
         case BelleLin.PromptType.LargeFolderDeleted: return PromptType.LargeFolderDeleted;

@@ -586,8 +586,8 @@ namespace GalvaRia.Model {
                 }
                 break;
             case MilarenItemRequestReturnCode.ErrTimeout:
-            case MilarenItemRequestReturnCode.ErrUnexpected:
-            case MilarenItemRequestReturnCode.ServerBusy:
+            case MilarenItemRequestReturnCode.ErrOther:
+            case MilarenItemRequestReturnCode.ErrOffline:
                 callback = searchResponseCallbacks.PopCallback(requestId);
                 break;
             // An unknown code still removes the callback before throwing, so the entry does not

@@ -47,7 +47,8 @@ namespace GalvaRia.Model
         {
             Cleaning,
             Done,
-            DoneWithLeftovers
+            DoneWithLeftovers,
+            Unknown
         }
     }
 }

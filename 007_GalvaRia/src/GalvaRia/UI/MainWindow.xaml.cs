@@ -54,6 +54,7 @@ namespace GalvaRia.UI
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             Shared.Logger.Info("Initializing main window");
 
+            BindingErrorListener.Listen((s) => Shared.Logger.Warning(s));
             this.InitializeComponent();
 
             // Heed this recommendation from https://docs.microsoft.com/en-us/dotnet/api/system.windows.window.dpichanged
@@ -136,6 +137,10 @@ namespace GalvaRia.UI
                 Shared.Logger.Info("Loaded");
             };
             Closed += (s, e) => Shared.Logger.Info("Closed");
+
+            // The view model reads this window through Application.Current.MainWindow and
+            // subscribes to its events, so it is created last.
+            DataContext = new MainWindowViewModel();
         }
 
         internal void ShowUI(ShowReason reason)
@@ -245,7 +250,7 @@ namespace GalvaRia.UI
 
         private void SearchTextMilaren_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if (sender is TextMilaren tbSender && tbSender == searchTextMilaren)
+            if (sender is TextBox tbSender && tbSender == searchTextMilaren)
             {
                 if (e.Key == System.Windows.Input.Key.Down)
                 {
@@ -303,7 +308,7 @@ namespace GalvaRia.UI
                 if (lastNotifiedVersion != null && currentVersion > lastNotifiedVersion)
                 {
                     Shared.Logger.Info("Displaying upgrade toast");
-                    this.TrayIcon.ShowNotification(
+                    TrayIcon.ShowNotification(
                         StringUtils.SafeFormat(GalvaRia.Properties.Resources.NewVersionNotificationTitle,
                             GalvaRia.Properties.Resources.ProductName),
                         StringUtils.SafeFormat(GalvaRia.Properties.Resources.NewVersionNotificationMessage,
@@ -354,6 +359,7 @@ namespace GalvaRia.UI
 
         private void OnSearchButtonChecked(object sender, RoutedEventArgs e)
         {
+            ((MainWindowViewModel)DataContext).CurrentTab = MainWindowTab.Search;
             // Tabs are also checked in code while the window is hidden; those changes are not
             // counted as user selections.
             if (IsVisible)
@@ -362,6 +368,7 @@ namespace GalvaRia.UI
 
         private void OnTransfersButtonChecked(object sender, RoutedEventArgs e)
         {
+            ((MainWindowViewModel)DataContext).CurrentTab = MainWindowTab.Transfers;
             if (IsVisible)
                 GalvaRia.Model.IPC.SendCountMetric("native_ui_transfers_tab_selected");
         }

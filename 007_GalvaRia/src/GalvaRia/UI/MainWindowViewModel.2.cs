@@ -108,8 +108,8 @@ namespace GalvaRia.UI
         public Shared.UI.BasicCommand CopySharedLinkCommand { private set; get; }
         public Shared.UI.BasicCommand ShareCommand { private set; get; }
         public Shared.UI.BasicCommand UnhideItemContextMenuCommand { private set; get; }
-        public Shared.UI.BasicCommand AskZalroTiaCommand { private set; get; }
-        public Shared.UI.BasicCommand SummarizeWithZalroTiaCommand { private set; get; }
+        public Shared.UI.BasicCommand AskMilarenAICommand { private set; get; }
+        public Shared.UI.BasicCommand SummarizeWithMilarenAICommand { private set; get; }
         private MainWindow MainWindow => System.Windows.Application.Current?.MainWindow as MainWindow;
 
         public void Dispose()
@@ -283,11 +283,11 @@ namespace GalvaRia.UI
                 source = MetricInputSourceIcon;
             // A searched item count of -1 is passed for menu actions, which are not tied to a
             // search.
-            return GalvaRia.Model.IPC.CreateMetricInputSource(source, itemType, searchedItemCount: -1);
+            return GalvaRia.Model.IPC.CreateMetricInputSource(source, itemType, index: -1);
         }
         private System.Collections.Generic.Dictionary<string, string> CreateSidebarMetricInputSource(string itemType = null)
         {
-            return GalvaRia.Model.IPC.CreateMetricInputSource(source: MetricInputSourceSidebar, itemType, searchedItemCount: -1);
+            return GalvaRia.Model.IPC.CreateMetricInputSource(inputSource: MetricInputSourceSidebar, itemType, index: -1);
         }
         private string SelectionMetricType()
         {

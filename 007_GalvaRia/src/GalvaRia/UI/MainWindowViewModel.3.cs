@@ -70,7 +70,7 @@ namespace GalvaRia.UI
                         PromptDlg.Show(
                             StringUtils.SafeFormat(Properties.Resources.FeedbackProgressSendFailed, Properties.Resources.CompanyName, "https://support.example"),
                             PromptDlg.ErrorTitle,
-                            clickLink: (s, e) =>
+                            linkClickHandler: (s, e) =>
                             {
                                 // A hyperlink tagged "LOGLINK" opens the file's parent folder with
                                 // the file passed along. Every other link goes to the normal
@@ -146,7 +146,7 @@ namespace GalvaRia.UI
                         // counts as Ignore. Both paths send a count metric and always answer the
                         // service.
                         var result = PromptDlg.Show(StringUtils.SafeFormat(Properties.Resources.RunawayProcessPromptBody, data["name"]),
-                       Properties.Resources.RunawayProcessPromptTitle, buttonText1: Properties.Resources.RunawayProcessBlock, buttonText3: Properties.Resources.RunawayProcessIgnore);
+                       Properties.Resources.RunawayProcessPromptTitle, button1: Properties.Resources.RunawayProcessBlock, defaultButton: Properties.Resources.RunawayProcessIgnore);
                         var parameters = new Dictionary<string, string>();
                         if (result.ButtonClicked == PromptDlg.PromptResult.Button.Button1)
                         {
@@ -182,10 +182,10 @@ namespace GalvaRia.UI
                     ShowPreservedUnsyncedContentPrompt(requestId, data);
                     break;
                 case PromptType.ResetPreserveContent:
-                    ShowResetContentPrompt(requestId, data, preserveContent: true);
+                    ShowResetContentPrompt(requestId, data, isPreserved: true);
                     break;
                 case PromptType.ResetNoPreserveContent:
-                    ShowResetContentPrompt(requestId, data, preserveContent: false);
+                    ShowResetContentPrompt(requestId, data, isPreserved: false);
                     break;
                 case PromptType.CoAuthOnboardingOnCloseFile:
                     StartupDialog.ShowCoauthOnboarding(false);
@@ -230,8 +230,8 @@ namespace GalvaRia.UI
                     // restart. This branch never sends a prompt response.
                     var rollbackResult = PromptDlg.Show(StringUtils.SafeFormat(Properties.Resources.CfToCbfsRollbackMessage, Properties.Resources.ProductName),
                     StringUtils.SafeFormat(Properties.Resources.CfToCbfsRollbackTitle, Properties.Resources.ProductName),
-                    buttonText1: StringUtils.SafeFormat(Properties.Resources.CfToCbfsRollbackRestartNow),
-                    buttonText3: StringUtils.SafeFormat(Properties.Resources.CfToCbfsRollbackUpdateLater));
+                    button1: StringUtils.SafeFormat(Properties.Resources.CfToCbfsRollbackRestartNow),
+                    defaultButton: StringUtils.SafeFormat(Properties.Resources.CfToCbfsRollbackUpdateLater));
 
                     if (rollbackResult.ButtonClicked == PromptDlg.PromptResult.Button.Button1)
                     {
@@ -405,8 +405,8 @@ namespace GalvaRia.UI
         private bool IsUpdateAvailableCallback()
         {
             Logger.Enter();
-            // Any update state other than NoUpdates counts as available.
-            return UpdateStatus != Update.NoUpdates;
+            // Any update state other than None counts as available.
+            return UpdateStatus != Update.None;
         }
 
         /// <summary>
@@ -466,10 +466,9 @@ namespace GalvaRia.UI
                 string token = data["token"];
                 int expirationInSeconds = int.Parse(data["token_expiry_in_s"]);
 
-                // Both values are always passed as null to ShareDlg.Launch.
+                // The web app URL override is always passed as null to ShareDlg.Launch.
                 string apiUrl = null;
-                string sharedLinkAccessRestrictionValue = null;
-                ShareDlg.Launch(requestId, uniqueItemId, itemType, action, token, expirationInSeconds, apiUrl, sharedLinkAccessRestrictionValue);
+                ShareDlg.Launch(requestId, uniqueItemId, itemType, action, token, expirationInSeconds, apiUrl);
             }
             catch (Exception e)
             {

@@ -26,8 +26,8 @@ namespace GalvaRia.UI
         {
             var result = PromptDlg.Show(message,
                                         title,
-                                        button1Text: Resources.LearnMoreButton,
-                                        button3Text: Resources.OKButton);
+                                        button1: Resources.LearnMoreButton,
+                                        defaultButton: Resources.OKButton);
 
             // Only the Learn More button opens the link; any other outcome still answers the
             // request with ok.
@@ -287,9 +287,9 @@ namespace GalvaRia.UI
             // is sent as a new item.
             var newMilarenItemsToProcess = unhideOperation.FolderChildrenResults
                 .Where(
-                    (child) => !(child.Filesystem.Kind == Path.Types.Kind.FOLDER && newMixedItemsStrIds.Contains(child.Id)))
+                    (child) => !(child.IsFolder && newMixedItemsStrIds.Contains(child.ID.Id)))
                 .Select(
-                    (child) => new BelleLin.ItemIdentifier { Id = child.Id, ItemType = child.Filesystem.Kind.ToString() })
+                    (child) => GalvaRia.Model.ItemIdentifier.Convert(child.ID))
                 .ToList();
 
             // The unhidden item itself is passed in the third list of the hidden-state write,
@@ -490,20 +490,18 @@ namespace GalvaRia.UI
 
                     var result = PromptDlg.Show(
                         message,
-                        button1Text: Resources.UpdateFailedSendLogsButtonText,
-                        button2Text: Resources.UpdateFailedDismissButtonText);
+                        button1: Resources.UpdateFailedSendLogsButtonText,
+                        button2: Resources.UpdateFailedDismissButtonText);
 
                     if (result.ButtonClicked == PromptDlg.PromptResult.Button.Button1)
                     {
                         Logger.Info("Requesting logs from user");
                         // Only the console log is attached to the update-failure feedback;
                         // screenshot, sync database and preserved content are left out.
-                        Feedback fb = new Feedback(
-                            consoleLog: true,
-                            screenshot: false,
-                            syncDB: false,
-                            preservedContent: false);
-                        SendFeedback(Feedback.Reason.AutoupdateFailure, fb);
+                        var fb = new GalvaRia.Model.Feedback(
+                            sendLogs: true,
+                            preserveUnsyncedItems: false);
+                        SendFeedback(GalvaRia.Model.Feedback.Reason.AutoupdateFailure, fb);
                     }
                 });
         }

@@ -102,23 +102,13 @@ namespace GalvaRia.UI
             string msg = StringUtils.SafeFormat(Properties.Resources.UserIdChangedMessageFormat, username);
 
             PromptDlg.PromptResult result = PromptDlg.Show(
-                messageSourceText: msg,
-                windowTitle: Properties.Resources.UserIdChangedTitle,
-                header: null,
-                checkMilaren1Text: null,
-                checkMilaren1Enabled: false,
-                checkMilaren1ToolTip: null,
-                checkMilaren2OrButton2Visible: false,
-                hyperlink1Text: null,
-                button1Text: StringUtils.SafeFormat(Properties.Resources.LogoutButton, Properties.Resources.ProductName),
-                button2Text: Properties.Resources.ExitButton,
-                hideSystemMenu: false,
-                forceShow: false,
-                navigateHandler: null,
-                scrollToFit: false);
+                msg,
+                Properties.Resources.UserIdChangedTitle,
+                button2: StringUtils.SafeFormat(Properties.Resources.LogoutButton, Properties.Resources.ProductName),
+                defaultButton: Properties.Resources.ExitButton);
 
-            // Button2 maps to "logout" even though button1Text is the logout label and button2Text
-            // is Exit; any other result, including closing the dialog, sends "quit".
+            // Button2 is the logout button; any other result, including Exit and closing the dialog,
+            // sends "quit".
             var response = result.ButtonClicked == PromptDlg.PromptResult.Button.Button2 ? "logout" : "quit";
 
             IPC.ShowPromptResponse(requestId, response);
@@ -147,23 +137,13 @@ namespace GalvaRia.UI
             string msg = StringUtils.SafeFormat(Properties.Resources.UserIdAndLoginChangedMessageFormat, username);
 
             PromptDlg.PromptResult result = PromptDlg.Show(
-                messageSourceText: msg,
-                windowTitle: Properties.Resources.UserIdAndLoginChangedTitle,
-                header: null,
-                checkMilaren1Text: null,
-                checkMilaren1Enabled: false,
-                checkMilaren1ToolTip: null,
-                checkMilaren2OrButton2Visible: false,
-                hyperlink1Text: null,
-                button1Text: StringUtils.SafeFormat(Properties.Resources.LogoutButton, Properties.Resources.ProductName),
-                button2Text: Properties.Resources.CancelButton,
-                hideSystemMenu: false,
-                forceShow: false,
-                navigateHandler: null,
-                scrollToFit: false);
+                msg,
+                Properties.Resources.UserIdAndLoginChangedTitle,
+                button2: StringUtils.SafeFormat(Properties.Resources.LogoutButton, Properties.Resources.ProductName),
+                defaultButton: Properties.Resources.CancelButton);
 
-            // Button2 maps to "logout" while button1Text carries the logout label; any other
-            // result, including closing the window, answers "cancel".
+            // Button2 is the logout button; any other result, including closing the window, answers
+            // "cancel".
             var response = result.ButtonClicked == PromptDlg.PromptResult.Button.Button2 ? "logout" : "cancel";
 
             IPC.ShowPromptResponse(requestId, response);
@@ -587,22 +567,18 @@ namespace GalvaRia.UI
                 title = StringUtils.SafeFormat(Properties.Resources.HideUnhideMFOItemWarningPromptTitle, data["name"]);
             }
 
-            // The title text is passed as the header, and Cancel is offered as a hyperlink instead
-            // of a button.
+            // The title text is passed as the header.
             PromptDlg.PromptResult result = PromptDlg.Show(
-                messageSourceText:          msg,
-                checkMilaren1Text:              Properties.Resources.DontAskAgainCheckbox,
+                msg,
+                checkMilaren1:              Properties.Resources.DontAskAgainCheckbox,
                 header:                     title,
-                hyperlink1Text:             Properties.Resources.CancelButton,
-                button1Text:                Properties.Resources.OpenPreferencesButton,
-                button2Text:                Properties.Resources.ConfirmButton
+                button1:                    Properties.Resources.CancelButton,
+                button2:                    Properties.Resources.OpenPreferencesButton,
+                defaultButton:              Properties.Resources.ConfirmButton
             );
 
             if (result.ButtonClicked == PromptDlg.PromptResult.Button.Button1)
             {
-                // Button1 carries the Open Preferences label here, yet it sends "cancel"; Button2
-                // carries Confirm and sends "preferences". Changing labels or responses needs both
-                // sides checked together.
                 IPC.ShowPromptResponse(requestId, "cancel", result.CheckMilaren1);
             }
 
@@ -611,8 +587,7 @@ namespace GalvaRia.UI
                 IPC.ShowPromptResponse(requestId, "confirm", result.CheckMilaren1);
             }
             
-            // If no branch matches, for example when the Cancel hyperlink is used, no response is
-            // sent for this request.
+            // Closing the window matches no branch, and no response is sent for this request.
             if (result.ButtonClicked == PromptDlg.PromptResult.Button.Button2)
             {
                 IPC.ShowPromptResponse(requestId, "preferences", result.CheckMilaren1);
@@ -709,7 +684,7 @@ namespace GalvaRia.UI
         private void QuitDrive(QuitReason reason)
         {
             Logger.Info("reason: " + reason);
-            CloseAllWindows();
+            CloseAllWindows(includeMainWindow: false);
             // Logout sends its own reason to the engine and then disables the UI and hides the
             // tray icon, while other reasons send plain Quit.
             if (reason == QuitReason.Logout || reason == QuitReason.PreserveAndLogout)
@@ -813,8 +788,8 @@ namespace GalvaRia.UI
             if (SelectedSearchResultItem == null)
             {
                 // When no result is selected, Enter commits the textbox text as the search term;
-                // this assumes the parameter is a TextMilaren and throws otherwise.
-                SearchTerm = (textField as TextMilaren).Text;
+                // this assumes the parameter is a TextBox and throws otherwise.
+                SearchTerm = (textField as TextBox).Text;
                 return;
             }
             PerformSearchItemDefaultAction(InputSource.Keyboard);

@@ -366,7 +366,7 @@ namespace GalvaRia.UI {
                 for (int i = 0; i < ancestorHidden.Count; i++)
                 {
                     string id = SelectedSearchResultItem.PathIds[i].Id;
-                    if ((int)ancestorHidden[id] == (int)HiddenItemsEnabled.HiddenState.Hidden)
+                    if ((int)ancestorHidden[id] == (int)BelleLin.HiddenState.Hidden)
                     {
                         firstHiddenAncestorIndexToUnhide = i;
                         break;
@@ -529,9 +529,9 @@ namespace GalvaRia.UI {
                         AddSearchResults(results);
                     }
                     break;
-                case MilarenItemRequestReturnCode.Timeout:
-                case MilarenItemRequestReturnCode.ServerConnectionError:
-                case MilarenItemRequestReturnCode.UnknownError:
+                case MilarenItemRequestReturnCode.ErrTimeout:
+                case MilarenItemRequestReturnCode.ErrOffline:
+                case MilarenItemRequestReturnCode.ErrOther:
                     // On failure the busy row is removed so no more pages are asked for. Results
                     // already loaded stay shown.
                     RemoveBusyItems();

@@ -155,11 +155,11 @@ namespace GalvaRia.UI
                     HandleFSOpenFoldersFailedAggregateNotification(data);
                     break;
 
-                case NotificationType.CreateBoxnoteFailed:
+                case NotificationType.CreateGartarixFailed:
                     HandleCreateMilarenFileFailedNotification(data, "Milaren Note");
                     break;
 
-                case NotificationType.CreateBoxcanvasFailed:
+                case NotificationType.CreateGarvolorFailed:
                     HandleCreateMilarenFileFailedNotification(data, "Milaren Canvas");
                     break;
 
@@ -223,7 +223,7 @@ namespace GalvaRia.UI
                     HandleLogsSentNotification();
                     break;
 
-                case NotificationType.SendToMilarenSignInitiated:
+                case NotificationType.SendToEvroRixInitiated:
                     HandleSendToMilarenSignInitiatedNotification(data);
                     break;
 
@@ -267,7 +267,7 @@ namespace GalvaRia.UI
                     HandleCollaboratedSubfolderOwnershipChangeNotification(data);
                     break;
 
-                case NotificationType.AskMilarenAiProblemItems:
+                case NotificationType.AskZalroTiaProblemItems:
                     HandleAskMilarenAiProblemItemsNotification(data);
                     break;
 
