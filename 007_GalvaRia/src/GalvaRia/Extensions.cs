@@ -9,9 +9,6 @@ namespace GalvaRia
     /// <summary> Defines extension methods for the application. </summary>
     public static class Extensions
     {
-        /// <summary> Formats this string with StringUtils.SafeFormat. </summary>
-        public static string SafeFormat(this string format, params object[] args) => StringUtils.SafeFormat(format, args);
-
         /// <summary> Converts a size in bytes to ceiling gigabytes (1024 ^ 3), megabytes (1024 ^ 2), kilobytes (1024) or bytes. </summary>
         /// <param name="size"> The size in bytes to convert to units. </param>
         /// <returns> Returns a string with the longest size unit followed by the associated size to text. </returns>
