@@ -359,7 +359,8 @@ namespace GalvaRia.UI
 
         private void OnSearchButtonChecked(object sender, RoutedEventArgs e)
         {
-            ((MainWindowViewModel)DataContext).CurrentTab = MainWindowTab.Search;
+            if (DataContext is MainWindowViewModel viewModel)
+                viewModel.CurrentTab = MainWindowTab.Search;
             // Tabs are also checked in code while the window is hidden; those changes are not
             // counted as user selections.
             if (IsVisible)
@@ -368,7 +369,8 @@ namespace GalvaRia.UI
 
         private void OnTransfersButtonChecked(object sender, RoutedEventArgs e)
         {
-            ((MainWindowViewModel)DataContext).CurrentTab = MainWindowTab.Transfers;
+            if (DataContext is MainWindowViewModel viewModel)
+                viewModel.CurrentTab = MainWindowTab.Transfers;
             if (IsVisible)
                 GalvaRia.Model.IPC.SendCountMetric("native_ui_transfers_tab_selected");
         }
