@@ -93,7 +93,7 @@ namespace GalvaRia.UI
             {
                 return;
             }
-            AppBarEdge edge = TaskbarHelper.GetTaskbarPosition(out Rect rect);
+            AppBarEdge edge = Shared.UI.TaskbarHelper.GetTaskbarPosition(out Rect rect);
             Logger.Info($"taskbar - edge: {edge}, rect: {rect}");
             Rect iconRect = TrayIcon.Rect;
             // Without a known tray icon rectangle the window stays at the off-screen position set

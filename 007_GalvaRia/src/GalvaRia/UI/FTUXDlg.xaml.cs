@@ -17,7 +17,7 @@ namespace GalvaRia.UI
         /// <summary>
         /// Constructs the dialog.
         /// </summary>
-        public FTUXDlg() : base(sizingToContent: false, noMinimize: false, noMaximize: false)
+        public FTUXDlg() : base(false, false, false)
         {
             // The DataContext is set before InitializeComponent so bindings resolve against the
             // view model at load time.

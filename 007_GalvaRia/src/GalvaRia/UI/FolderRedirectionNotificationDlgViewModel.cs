@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GalvaRia.Model;
 using Shared;
 using Shared.UI;
 

@@ -20,7 +20,7 @@ namespace GalvaRia.UI {
     /// The view model is assigned as DataContext before InitializeComponent so the XAML bindings
     /// resolve against it from the start.
     /// </summary>
-    public HideUnhideDashboard() : base(isResizable: false, showDropShadow: false, strongAccessibilityMode: false) {
+    public HideUnhideDashboard() : base(false, false, false) {
       DataContext = ViewModel;
 
       Loaded += OnWindowLoaded;

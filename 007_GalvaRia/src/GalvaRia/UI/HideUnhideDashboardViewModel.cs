@@ -18,7 +18,7 @@ namespace GalvaRia.UI {
   /// </summary>
   internal sealed class HideUnhideDashboardViewModel : NotifyPropertyChangedBase, IDisposable {
 
-    FolderTreeViewItem root = new FolderTreeViewItem(ItemIdentifier.MilarenRoot, "");
+    FolderTreeViewItem root = new FolderTreeViewItem(ItemIdentifier.MilarenRoot, "", false, 0);
 
     int getFolderChildrenCallCount;
 
@@ -149,7 +149,7 @@ namespace GalvaRia.UI {
 
         // Only need to update count for the top folder level, child folder states are naturally accumulated by traversing the top-level folders
         if (root.ID == folderId) {
-          if (child.ID.IType == ItemIdentifierType.Folder) {
+          if (child.ID.IType == ItemIdentifier.ItemType.Folder) {
             if (child.StartingHiddenState == true) {
               initialFoldersHidden += 1;
             } else {
@@ -207,7 +207,7 @@ namespace GalvaRia.UI {
           // Special case: when a root-level item is hidden, the children of all child folders have to be re-evaluated
           if (currentItem.IsCheckboxUnchecked || (currentItem.HiddenStateChanged && currentItem.IsHidden.HasValue)) {
             foreach (var child in currentItem.Children) {
-              child.SetIsChecked(currentItem.IsHidden, updateSiblings: false, propagateToTreeNodes: false);
+              child.SetIsChecked(currentItem.IsHidden, updateAncestors: false, updateDescendants: false);
 
               // When a folder is already hidden, its children are hidden too, so change their starting hidden states to match
               if (currentItem.IsCheckboxUnchecked && !currentItem.HiddenStateChanged) {
@@ -217,9 +217,9 @@ namespace GalvaRia.UI {
           } else {
             // Otherwise, need to update the starting checkbox state for items, which should be identical to the final state since the folder didn't have its own state changed
             var newCheckState = currentItem.ComputeNewCheckboxStateFromChildrenStates();
-            // updateSiblings lets the new check state flow up to ancestors whose mixed state
+            // updateAncestors lets the new check state flow up to ancestors whose mixed state
             // depends on this folder.
-            currentItem.SetIsChecked(newCheckState, updateSiblings: true, propagateToTreeNodes: false);
+            currentItem.SetIsChecked(newCheckState, updateAncestors: true, updateDescendants: false);
           }
           return;
         }
@@ -341,7 +341,7 @@ namespace GalvaRia.UI {
 
     void UpdateSelectAllCheckbox(FolderTreeViewItem currentItem, bool value) {
       foreach (var child in currentItem.Children) {
-        child.SetIsChecked(value, updateSiblings: false, propagateToTreeNodes: true);
+        child.SetIsChecked(value, updateAncestors: false, updateDescendants: true);
       }
 
       TraverseTreeAndUpdateState();
@@ -452,7 +452,7 @@ namespace GalvaRia.UI {
       var finalFoldersHidden = 0;
       var finalFoldersUnhidden = 0;
       foreach (var child in root.Children) {
-        if (child.ID.IType == ItemIdentifierType.Folder) {
+        if (child.ID.IType == ItemIdentifier.ItemType.Folder) {
           if (child.IsHidden == true) {
             finalFoldersHidden += 1;
           } else {

@@ -42,7 +42,7 @@ namespace GalvaRia.UI
       {
         // The IPC fetch runs on a thread-pool thread; only the UI update goes back through the
         // dispatcher.
-        var allupload = Model.IPC.ProblemItems();
+        var allupload = Model.IPC.ProblemItems(false, false);
         SafeUIDispatcher.BeginInvoke(new Action(() =>
         {
           var activeUploadFailures = new ObservableCollectionEx<Model.ProblemItem>();

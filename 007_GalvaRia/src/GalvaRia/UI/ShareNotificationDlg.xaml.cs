@@ -47,7 +47,7 @@ namespace GalvaRia.UI
 
             _popoverSeen = true;
 
-            IPC.PopoverClosed(PopoverNotificationType.Share);
+            IPC.PopoverClosed(BelleLin.PopoverNotificationType.Share);
         }
     }
 }

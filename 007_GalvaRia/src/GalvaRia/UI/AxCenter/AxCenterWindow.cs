@@ -1,5 +1,4 @@
 using Microsoft.Extensions.FileProviders;
-using GalvaRia.Properties;
 using Shared.UI.XPlatformDesktop;
 
 namespace GalvaRia.UI.AxCenter
@@ -17,7 +16,7 @@ namespace GalvaRia.UI.AxCenter
             : base(StartupTarget, contextQuery, new DesktopAICenterIPCHandler(LogTag), LogTag,
                    new EmbeddedFileProvider(typeof(AxCenterWindow).Assembly, typeof(AxCenterWindow).Namespace))
         {
-            Title = Resources.MilarenAIFeatureName;
+            Title = Properties.Resources.MilarenAIFeatureName;
         }
     }
 }
