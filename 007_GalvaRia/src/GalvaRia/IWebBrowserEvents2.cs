@@ -15,6 +15,10 @@ namespace GalvaRia
     [ComVisible(true)]
     public interface IWebBrowserEvents2
     {
+        // Fired before navigation occurs in the given object (on either a window or frameset element)
+        [DispId(250)]
+        void BeforeNavigate2([MarshalAs(UnmanagedType.IDispatch)] object pDisp, [In] ref object URL, [In] ref object Flags, [In] ref object TargetFrameName, [In] ref object PostData, [In] ref object Headers, [In, Out] ref bool Cancel);
+
         // Navigation to a link or posted form has completed
         [DispId(252)]
         void NavigateComplete2([MarshalAs(UnmanagedType.IDispatch)] object pDisp, [In] ref object URL);

@@ -13,7 +13,7 @@ namespace GalvaRia.UI
         /// <summary>
         /// Construct the object.
         /// </summary>
-        public AboutDlg() : base(sizingToContent: false, noMinimize: false, noMaximize: false)
+        public AboutDlg() : base(escapeHides: false, hideSystemMenu: false, hideTaskbarIcon: false)
         {
             System.Version version = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
             Version = StringUtils.SafeFormat(GalvaRia.Properties.Resources.VersionFormat, version.Major, version.Minor, version.Build);

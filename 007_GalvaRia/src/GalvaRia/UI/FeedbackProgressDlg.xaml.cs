@@ -16,7 +16,7 @@ namespace GalvaRia.UI
         /// <summary>
         /// Construct an instance of this class.
         /// </summary>
-        public FeedbackProgressDlg() : base(sizingToContent: true, noMinimize: true, noMaximize: false)
+        public FeedbackProgressDlg() : base(escapeHides: true, hideSystemMenu: true, hideTaskbarIcon: false)
         {
             InitializeComponent();
             Loaded += (s, e) => Logger.Info("Loaded");

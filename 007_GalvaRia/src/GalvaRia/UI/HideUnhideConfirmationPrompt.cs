@@ -28,7 +28,7 @@ namespace GalvaRia.UI
 			string defaultButtonText = Resources.CancelButton;
 			string alternateButtonText = Resources.CloseWithoutApplyingButton;
 
-			confirmationPromptDlg = new PromptDlg(message, title, header, defaultButtonText: defaultButtonText, alternateButtonText: alternateButtonText);
+			confirmationPromptDlg = new PromptDlg(message, title, header, button2: alternateButtonText, defaultButton: defaultButtonText);
 			confirmationPromptDlg.ShowDialog();
 
 			// Any outcome other than the default button, including dismissing the window, counts
@@ -44,7 +44,7 @@ namespace GalvaRia.UI
 			string defaultButtonText = Resources.CancelButton;
 			string alternateButtonText = Resources.ApplyChangesButton;
 
-			confirmationPromptDlg = new PromptDlg(message, title, header, defaultButtonText: defaultButtonText, alternateButtonText: alternateButtonText);
+			confirmationPromptDlg = new PromptDlg(message, title, header, button2: alternateButtonText, defaultButton: defaultButtonText);
 			confirmationPromptDlg.ShowDialog();
 
 			// True means the user chose Cancel; the caller should apply changes only when this

@@ -40,7 +40,7 @@ namespace GalvaRia.UI
         private const string SupportUrl = "https://support.vendor.example";
         private static readonly TimeSpan CloseDialogAfterTimeout = TimeSpan.FromSeconds(3);
 
-        public LandeLinDlg() : base(critical: true, silent: false, stayOnTop: false)
+        public LandeLinDlg() : base(escapeHides: true, hideSystemMenu: false, hideTaskbarIcon: false)
         {
             // Initialize
             DataContext = ViewModel;
@@ -137,7 +137,7 @@ namespace GalvaRia.UI
                     ViewModel.InfoText = Properties.Resources.LandeLinDlgUninstallCompleteNoSyncFolderInfo;
                     ViewModel.SetComplete();
                     // Only this state closes the dialog by itself, once, after three seconds.
-                    TimerUtils.OneShotDispatchTimer(CloseDialogAfterTimeout, Close);
+                    Shared.TimerUtils.OneShotDispatchTimer(CloseDialogAfterTimeout, Close);
                     break;
 
                 // Cleanup

@@ -27,7 +27,7 @@ namespace GalvaRia.UI
 
 		private DispatcherTimer timerRefreshOverlay;
 
-		public LockUnlockDlg() : base(resizeable: false, minBtn: false, maxBtn: false)
+		public LockUnlockDlg() : base(escapeHides: false, hideSystemMenu: false, hideTaskbarIcon: false)
 		{
 			DataContext = ViewModel;
 

@@ -55,7 +55,7 @@ namespace GalvaRia.UI
 
         #region constructors
 
-        public LoginDlg() : base(movable: false, resizable: false)
+        public LoginDlg() : base(escapeHides: false, hideSystemMenu: false)
         {
             Title = string.Format(Properties.Resources.LoginDlgTitleFormat, Properties.Resources.ProductName);
 
@@ -229,7 +229,7 @@ namespace GalvaRia.UI
             /// <returns></returns>
             public string BfDVersion()
             {
-                var version = new Version(GalvaRia.Version);
+                var version = new Version(VersionInfo.VersionStr);
                 return string.Format("{0}.{1}.{2}", version.Major, version.Minor, version.Build);
             }
         }

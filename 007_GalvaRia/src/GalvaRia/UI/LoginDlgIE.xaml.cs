@@ -130,7 +130,7 @@ namespace GalvaRia.UI
         }
         private void LogCookies()
         {
-            var results = WinINet.InternetGetCookieEx(LoginDialog.BaseLoginUrl);
+            var results = WinINet.InternetGetCookieEx(BaseLoginUrl);
             Logger.Info($"Login cookies: {results?.ToDebugString()}");
         }
 
@@ -162,17 +162,17 @@ namespace GalvaRia.UI
                 }
                 else if (GalvaRia.WebBrowserHelper.IsAboutBlank(e))
                 {
-                    var results = WinINet.InternetGetCookieEx(LoginDialog.BaseLoginUrl);
+                    var results = WinINet.InternetGetCookieEx(BaseLoginUrl);
                     if (results?.ContainsKey("z") == true)
                     {
                         Logger.Info($"Found 'z' - cookies: {results.ToDebugString()}");
-                        if (WinINet.InternetSetCookieEx(LoginDialog.BaseLoginUrl, "z", string.Empty, true))
+                        if (WinINet.InternetSetCookieEx(BaseLoginUrl, "z", string.Empty, true))
                         {
                             LogCookies();
                         }
                         else
                         {
-                            Logger.Warning("Failed to clear z cookie - url: " + LoginDialog.BaseLoginUrl.OriginalString);
+                            Logger.Warning("Failed to clear z cookie - url: " + BaseLoginUrl.OriginalString);
                         }
                     }
                 }
@@ -207,12 +207,12 @@ namespace GalvaRia.UI
 
             try
             {
-                if (e.Uri != null && LoginDialog.LoginUrl.IsBaseOf(e.Uri) && autoLoginCount<2)
+                if (e.Uri != null && LoginUrl.IsBaseOf(e.Uri) && autoLoginCount<2)
                 {
                     Logger.Info($"Injecting login JS - autologin count: {autoLoginCount}");
                     if (!string.IsNullOrEmpty(password))
                     {
-                        BrowserPane.InvokeScript("execScript", LoginDialog.JSInjectPasswordCode, "JavaScript");
+                        BrowserPane.InvokeScript("execScript", JSInjectPasswordCode, "JavaScript");
                         autoLoginCount++;
                     }
                 }

@@ -79,8 +79,8 @@ namespace GalvaRia.UI
             Logger.Enter();
             IPC.SendCountMetric("login_help_click", 1);
             var res = PromptDlg.Show(StringUtils.SafeFormat(Resources.LoginDlgSwitchFlowPromptFormat, Resources.ProductName, SupportUrl, Resources.CompanyName),
-                buttonLeftText: Resources.LoginDlgSwitchButton,
-                buttonRightText: Resources.CancelButton);
+                button2: Resources.LoginDlgSwitchButton,
+                defaultButton: Resources.CancelButton);
             if (res.ButtonClicked == PromptDlg.PromptResult.Button.Button2)
             {
                 var dlg = (parameter as LoginDlgEdge);

@@ -57,7 +57,7 @@ namespace GalvaRia.UI
 			object sender, MouseButtonEventArgs e)
 		{
 			// Double-click goes through the same command, tagged with its input source.
-			ViewModel.OpenItemCommand.Execute(InputSource.DoubleClick);
+			((ICommand)ViewModel.OpenItemCommand).Execute(InputSource.DoubleClick);
 		}
 
 		#endregion

@@ -18,7 +18,7 @@ namespace GalvaRia.UI
       }
       catch (Exception e)
       {
-        GalvaRia.Shared.Logger.LogException(GalvaRia.Shared.Logger.LogLevel.Error, e);
+        Shared.Logger.LogException(Shared.Logger.LogLevel.Error, e);
         Model.IPC.HandleOpeningUrlFailure(actionType, e.Message);
       }
     }

@@ -199,7 +199,7 @@ namespace GalvaRia.UI
 			// dispatcher, where bound collections may be replaced.
 			Action getUpdateItemListAction = () =>
 			{
-				IEnumerable<Model.ProblemItem> probItems = SIPC.ProblemItems(ShowDependencies, primaryOnly: false);
+				IEnumerable<Model.ProblemItem> probItems = SIPC.ProblemItems(ShowDependencies, localOnly: false);
 				SafeUIDispatcher.BeginInvoke(() =>
 				{
 					var probItemsResult = new ObservableCollectionEx<Model.ProblemItem>();

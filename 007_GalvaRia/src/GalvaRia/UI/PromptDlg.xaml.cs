@@ -78,7 +78,7 @@ namespace GalvaRia.UI
                            bool reset = false,
                            bool hideSystemMenu = false,
                            RequestNavigateEventHandler linkClickHandler = null,
-                           bool stayOnTop = false) : base(sizingToContent: false, noMinimize: hideSystemMenu, noMaximize: false)
+                           bool stayOnTop = false) : base(escapeHides: false, hideSystemMenu: hideSystemMenu, hideTaskbarIcon: false)
         {
             // Result exists before any handler can run, so closing by the window frame returns a
             // result with ButtonClicked None.
@@ -120,7 +120,7 @@ namespace GalvaRia.UI
                 Topmost = true;
                 // Topmost is dropped after DisableTopmostDelay (5 s), then the window is activated
                 // so it keeps focus without staying over other windows.
-                topmostTimer = TimerUtils.OneShotDispatchTimer(DisableTopmostDelay, () =>
+                topmostTimer = Shared.TimerUtils.OneShotDispatchTimer(DisableTopmostDelay, () =>
                 {
                     Topmost = false;
                     Activate();

@@ -396,7 +396,7 @@ namespace GalvaRia.UI
             // list then stays as first set and the loop ends after this call.
             if (!EngineFeatures.Features.CFEnabled || quitAction != QuitActionType.Quit)
             {
-                TimerUtils.OneShotDispatchTimer(OpenFilesPollTimeSpan, () =>
+                Shared.TimerUtils.OneShotDispatchTimer(OpenFilesPollTimeSpan, () =>
                 {
                     Logger.Info("Update timer");
                     IPC.OpenFiles((int requestId, IEnumerable<OpenFile> openFiles) =>

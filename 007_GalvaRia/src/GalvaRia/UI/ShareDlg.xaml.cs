@@ -133,7 +133,7 @@ namespace GalvaRia.UI
             })();
             ";
 
-        public ShareDlg() : base(isDraggable: false, isResizable: false)
+        public ShareDlg() : base(escapeHides: false, hideSystemMenu: false)
         {
             DataContext = ViewModel;
             InitializeComponent();

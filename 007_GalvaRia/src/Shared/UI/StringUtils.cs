@@ -11,7 +11,7 @@ namespace Shared.UI
         /// Pads missing arguments with empty strings, so a format with more placeholders than
         /// arguments does not throw. For example, "{0} of {1}" with one argument gives "x of ".
         /// </summary>
-        public static string SafeFormat(string formatString, params object[] args)
+        public static string SafeFormat(this string formatString, params object[] args)
         {
             // Every brace match counts, so "{0} {0}" counts as 2.
             int paramsPlaceholdersCount = stringParamPlaceholder.Matches(formatString).Count;
