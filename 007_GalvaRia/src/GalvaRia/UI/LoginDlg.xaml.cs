@@ -229,7 +229,7 @@ namespace GalvaRia.UI
             /// <returns></returns>
             public string BfDVersion()
             {
-                var version = new Version(VersionInfo.VersionStr);
+                var version = new Version(global::Utilities.VersionInfo.Version);
                 return string.Format("{0}.{1}.{2}", version.Major, version.Minor, version.Build);
             }
         }
