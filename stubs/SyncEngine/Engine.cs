@@ -180,6 +180,7 @@ namespace SyncEngine
         public bool officeVersionSupportsCoAuth() => Answer(false);
         public CoAuthOnboardingSetupInfo runCoAuthoringAutoProvisioningScript() => Answer(new CoAuthOnboardingSetupInfo());
         public bool isCoAuthoringSetupCompleted() => Answer(false);
+        public bool createCanvasFile() => Answer(false);
         public void noUIControlledPopoverFTUXWasShownAtStartup() => Asked();
         public void popoverClosed(PopoverNotificationType popoverNotificationType) => Asked();
         public void mountVolumeChanged(string volume_uuid, bool preserve_unsynced_content) => Asked();

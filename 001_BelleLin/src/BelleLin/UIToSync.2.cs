@@ -231,6 +231,8 @@ namespace BelleLin
 
             bool isCoAuthoringSetupCompleted();
 
+            bool createCanvasFile();
+
             void noUIControlledPopoverFTUXWasShownAtStartup();
 
             void popoverClosed(PopoverNotificationType popoverNotificationType);

@@ -1152,6 +1152,41 @@ namespace BelleLin {
         }
         throw new Thrift.TApplicationException(Thrift.TApplicationException.ExceptionType.MissingResult, "isCoAuthoringSetupCompleted failed: unknown result");
       }
+      // bool createCanvasFile()
+
+      public bool createCanvasFile()
+      {
+        send_createCanvasFile();
+        return recv_createCanvasFile();
+      }
+
+      public void send_createCanvasFile()
+      {
+        oprot_.WriteMessageBegin(new Thrift.Protocol.TMessage("createCanvasFile", Thrift.Protocol.TMessageType.Call, seqid_));
+        var args = new createCanvasFile_args();
+        args.Write(oprot_);
+        oprot_.WriteMessageEnd();
+        oprot_.Transport.Flush();
+      }
+
+      public bool recv_createCanvasFile()
+      {
+        Thrift.Protocol.TMessage msg = iprot_.ReadMessageBegin();
+        if (msg.Type == Thrift.Protocol.TMessageType.Exception)
+        {
+          Thrift.TApplicationException x = Thrift.TApplicationException.Read(iprot_);
+          iprot_.ReadMessageEnd();
+          throw x;
+        }
+        var result = new createCanvasFile_result();
+        result.Read(iprot_);
+        iprot_.ReadMessageEnd();
+        if (result.__isset.success)
+        {
+          return result.Success;
+        }
+        throw new Thrift.TApplicationException(Thrift.TApplicationException.ExceptionType.MissingResult, "createCanvasFile failed: unknown result");
+      }
       // void noUIControlledPopoverFTUXWasShownAtStartup()
 
       public void noUIControlledPopoverFTUXWasShownAtStartup()
@@ -1471,6 +1506,7 @@ namespace BelleLin {
         processMap_["officeVersionSupportsCoAuth"] = officeVersionSupportsCoAuth_Process;
         processMap_["runCoAuthoringAutoProvisioningScript"] = runCoAuthoringAutoProvisioningScript_Process;
         processMap_["isCoAuthoringSetupCompleted"] = isCoAuthoringSetupCompleted_Process;
+        processMap_["createCanvasFile"] = createCanvasFile_Process;
         processMap_["noUIControlledPopoverFTUXWasShownAtStartup"] = noUIControlledPopoverFTUXWasShownAtStartup_Process;
         processMap_["popoverClosed"] = popoverClosed_Process;
         processMap_["mountVolumeChanged"] = mountVolumeChanged_Process;
@@ -2318,6 +2354,34 @@ namespace BelleLin {
           Console.Error.WriteLine(ex.ToString());
           TApplicationException x = new TApplicationException(TApplicationException.ExceptionType.InternalError, " Internal error.");
           oprot.WriteMessageBegin(new TMessage("isCoAuthoringSetupCompleted", TMessageType.Exception, seqid));
+          x.Write(oprot);
+        }
+        oprot.WriteMessageEnd();
+        oprot.Transport.Flush();
+      }
+
+      public void createCanvasFile_Process(int seqid, TProtocol iprot, TProtocol oprot)
+      {
+        var args = new createCanvasFile_args();
+        args.Read(iprot);
+        iprot.ReadMessageEnd();
+        var result = new createCanvasFile_result();
+        try
+        {
+          result.Success = iface_.createCanvasFile();
+          oprot.WriteMessageBegin(new TMessage("createCanvasFile", TMessageType.Reply, seqid));
+          result.Write(oprot);
+        }
+        catch (TTransportException)
+        {
+          throw;
+        }
+        catch (Exception ex)
+        {
+          Console.Error.WriteLine("Error occurred in processor:");
+          Console.Error.WriteLine(ex.ToString());
+          TApplicationException x = new TApplicationException(TApplicationException.ExceptionType.InternalError, " Internal error.");
+          oprot.WriteMessageBegin(new TMessage("createCanvasFile", TMessageType.Exception, seqid));
           x.Write(oprot);
         }
         oprot.WriteMessageEnd();
@@ -7619,6 +7683,133 @@ namespace BelleLin {
         try
         {
           TStruct struc = new TStruct("isCoAuthoringSetupCompleted_result");
+          oprot.WriteStructBegin(struc);
+          TField field = new TField();
+          if (__isset.success) {
+            field.Name = "Success";
+            field.Type = TType.Bool;
+            field.ID = 0;
+            oprot.WriteFieldBegin(field);
+            oprot.WriteBool(Success);
+            oprot.WriteFieldEnd();
+          }
+          oprot.WriteFieldStop();
+          oprot.WriteStructEnd();
+        }
+        finally
+        {
+          oprot.DecrementRecursionDepth();
+        }
+      }
+    }
+
+    [Serializable]
+    public partial class createCanvasFile_args : TBase
+    {
+      public createCanvasFile_args() {
+      }
+
+      public void Read(TProtocol iprot)
+      {
+        iprot.IncrementRecursionDepth();
+        try
+        {
+          iprot.ReadStructBegin();
+          while (true)
+          {
+            TField field = iprot.ReadFieldBegin();
+            if (field.Type == TType.Stop) {
+              break;
+            }
+            TProtocolUtil.Skip(iprot, field.Type);
+            iprot.ReadFieldEnd();
+          }
+          iprot.ReadStructEnd();
+        }
+        finally
+        {
+          iprot.DecrementRecursionDepth();
+        }
+      }
+
+      public void Write(TProtocol oprot)
+      {
+        oprot.IncrementRecursionDepth();
+        try
+        {
+          TStruct struc = new TStruct("createCanvasFile_args");
+          oprot.WriteStructBegin(struc);
+          oprot.WriteFieldStop();
+          oprot.WriteStructEnd();
+        }
+        finally
+        {
+          oprot.DecrementRecursionDepth();
+        }
+      }
+    }
+
+    [Serializable]
+    public partial class createCanvasFile_result : TBase
+    {
+      private bool _success;
+
+      public bool Success
+      {
+        get { return _success; }
+        set { __isset.success = true; this._success = value; }
+      }
+
+      public Isset __isset;
+      [Serializable]
+      public struct Isset {
+        public bool success;
+      }
+
+      public createCanvasFile_result() {
+      }
+
+      public void Read(TProtocol iprot)
+      {
+        iprot.IncrementRecursionDepth();
+        try
+        {
+          iprot.ReadStructBegin();
+          while (true)
+          {
+            TField field = iprot.ReadFieldBegin();
+            if (field.Type == TType.Stop) {
+              break;
+            }
+            switch (field.ID)
+            {
+              case 0:
+                if (field.Type == TType.Bool) {
+                  Success = iprot.ReadBool();
+                } else {
+                  TProtocolUtil.Skip(iprot, field.Type);
+                }
+                break;
+              default:
+                TProtocolUtil.Skip(iprot, field.Type);
+                break;
+            }
+            iprot.ReadFieldEnd();
+          }
+          iprot.ReadStructEnd();
+        }
+        finally
+        {
+          iprot.DecrementRecursionDepth();
+        }
+      }
+
+      public void Write(TProtocol oprot)
+      {
+        oprot.IncrementRecursionDepth();
+        try
+        {
+          TStruct struc = new TStruct("createCanvasFile_result");
           oprot.WriteStructBegin(struc);
           TField field = new TField();
           if (__isset.success) {

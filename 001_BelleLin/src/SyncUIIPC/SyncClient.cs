@@ -391,6 +391,18 @@ namespace SyncUIIPC
 
             return success ?? false;
         }
+
+        /// <summary>
+        /// Asks the Service to create a new canvas file, or to use an existing one; false when it could not.
+        /// </summary>
+        public bool CreateCanvasFile()
+        {
+            bool? success = null;
+
+            TrySend(() => { success = Client?.createCanvasFile(); });
+
+            return success ?? false;
+        }
         
         public void NoUIControlledPopoverFTUXWasShownAtStartup() => TrySend(() => { Client?.noUIControlledPopoverFTUXWasShownAtStartup(); });
 
