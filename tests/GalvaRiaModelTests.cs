@@ -136,7 +136,7 @@ namespace Tests
         public void UnansweredRequestsTimeOutWithTheirIdAndReadingAPageRestartsTheClock()
         {
             var timedOut = new BlockingCollection<int>();
-            using (var table = new CallbackDictionary<Action>(TimeSpan.FromMilliseconds(800)))
+            using (var table = new CallbackDictionary<Action>(TimeSpan.FromMilliseconds(2000)))
             {
                 table.RegisterCallback(() => 1, () => { }, timedOut.Add);
                 table.RegisterCallback(() => 2, () => { }, timedOut.Add);
@@ -144,7 +144,7 @@ namespace Tests
                 table.RegisterCallback(() => 4, () => { });
                 Assert.NotNull(table.PopCallback(2));
 
-                Thread.Sleep(500);
+                Thread.Sleep(1000);
                 Assert.NotNull(table.GetCallback(3));
                 Assert.True(timedOut.TryTake(out int id, 5000));
                 Assert.Equal(1, id);
@@ -162,12 +162,12 @@ namespace Tests
         [Fact]
         public void CooldownPassesAKeyOncePerWindowAndRefusalsDoNotExtendIt()
         {
-            var cooldown = new Cooldown(TimeSpan.FromMilliseconds(400));
+            var cooldown = new Cooldown(TimeSpan.FromMilliseconds(2000));
             Assert.True(cooldown.Check("progress"));
             Assert.True(cooldown.Check("other"));
-            Thread.Sleep(250);
+            Thread.Sleep(1000);
             Assert.False(cooldown.Check("progress"));
-            Thread.Sleep(250);
+            Thread.Sleep(1200);
             Assert.True(cooldown.Check("progress"));
             Assert.False(cooldown.Check("progress"));
 

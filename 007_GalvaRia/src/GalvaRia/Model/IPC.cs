@@ -1441,6 +1441,15 @@ namespace GalvaRia.Model {
             return Instance.syncClient.IsCoAuthoringSetupCompleted();
         }
 
+        internal static bool CreateCanvasFile() {
+            Logger.Enter();
+            if (Instance.syncClient == null) {
+                Logger.Info("IPC client is null");
+                return false;
+            }
+            return Instance.syncClient.CreateCanvasFile();
+        }
+
         internal static void NoUIControlledPopoverFTUXWasShownAtStartup() {
             Logger.Enter();
             Instance.syncClient.NoUIControlledPopoverFTUXWasShownAtStartup();
