@@ -17,8 +17,8 @@ namespace GalvaRia.UI
 		}
 
 		/// <summary>
-		/// Returns true when the user keeps Cancel, the default button, and false when closing
-		/// without applying.
+		/// Returns true when the user chooses to close without applying, and false for Cancel, the
+		/// default button, or when the prompt is dismissed.
 		/// </summary>
 		public static bool ShowCancelConfirmationPrompt()
 		{
@@ -31,9 +31,9 @@ namespace GalvaRia.UI
 			confirmationPromptDlg = new PromptDlg(message, title, header, button2: alternateButtonText, defaultButton: defaultButtonText);
 			confirmationPromptDlg.ShowDialog();
 
-			// Any outcome other than the default button, including dismissing the window, counts
-			// as not cancelling.
-			return confirmationPromptDlg.Result.ButtonClicked == PromptDlg.PromptResult.Button.DefaultButton;
+			// Any outcome other than the alternate button, including dismissing the window, keeps
+			// the dashboard open.
+			return confirmationPromptDlg.Result.ButtonClicked == PromptDlg.PromptResult.Button.Button2;
 		}
 
 		public static bool ShowApplyConfirmationPrompt(int hideCount, int unhideCount, int mfoCount)
@@ -47,9 +47,9 @@ namespace GalvaRia.UI
 			confirmationPromptDlg = new PromptDlg(message, title, header, button2: alternateButtonText, defaultButton: defaultButtonText);
 			confirmationPromptDlg.ShowDialog();
 
-			// True means the user chose Cancel; the caller should apply changes only when this
-			// returns false.
-			return confirmationPromptDlg.Result.ButtonClicked == PromptDlg.PromptResult.Button.DefaultButton;
+			// True means the user chose to apply the changes; Cancel, the default button, and
+			// dismissing the window give false.
+			return confirmationPromptDlg.Result.ButtonClicked == PromptDlg.PromptResult.Button.Button2;
 		}
 
 		public static string GetMessageTextForApplyPrompt(int hideCount, int unhideCount, int mfoCount)

@@ -51,6 +51,7 @@ namespace GalvaRia.UI
 
                 showError = value;
                 OnPropertyChanged(nameof(ShowError));
+                OnPropertyChanged(nameof(TitleText));
             }
         }
 
