@@ -141,6 +141,9 @@ namespace GalvaRia.UI
             // The view model reads this window through Application.Current.MainWindow and
             // subscribes to its events, so it is created last.
             DataContext = new MainWindowViewModel();
+            // The gear and the tray icon open this menu by IsOpen, with no placement target to
+            // inherit the view model from, so it is handed over here.
+            settingsButton.ContextMenu.DataContext = DataContext;
         }
 
         internal void ShowUI(ShowReason reason)
