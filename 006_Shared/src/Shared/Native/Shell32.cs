@@ -85,8 +85,8 @@ namespace Shared.Native.Shell32
     }
 
     /// <summary>
-    /// Classes, so SHAppBarMessage, Shell_NotifyIcon and SHGetFileInfo take them as pointers and
-    /// fill the caller's instance.
+    /// Classes, so SHAppBarMessage, Shell_NotifyIcon and SHGetFileInfo take them as pointers. They
+    /// are not blittable, so a call that fills one declares it [In, Out] to copy the result back.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
     internal class APPBARDATA
@@ -173,7 +173,7 @@ namespace Shared.Native.Shell32
         internal static readonly Guid FOLDERID_Videos = new Guid("18989B1D-99B5-455B-841C-AB7C74E4DDFC");
 
         [DllImport(DLL)]
-        internal static extern UIntPtr SHAppBarMessage(uint dwMessage, APPBARDATA pData);
+        internal static extern UIntPtr SHAppBarMessage(uint dwMessage, [In, Out] APPBARDATA pData);
 
         [DllImport(DLL, EntryPoint = "Shell_NotifyIconW", SetLastError = true)]
         internal static extern bool Shell_NotifyIcon(NotifyIconMessage dwMessage, NOTIFYICONDATA lpData);
@@ -182,7 +182,7 @@ namespace Shared.Native.Shell32
         internal static extern int Shell_NotifyIconGetRect(NOTIFYICONIDENTIFIER identifier, RECT iconLocation);
 
         [DllImport(DLL, CharSet = CharSet.Unicode)]
-        internal static extern UIntPtr SHGetFileInfo(string pszPath, FileAttributeFlags dwFileAttributes, SHFILEINFO psfi, uint cbFileInfo, SHGFIFlags uFlags);
+        internal static extern UIntPtr SHGetFileInfo(string pszPath, FileAttributeFlags dwFileAttributes, [In, Out] SHFILEINFO psfi, uint cbFileInfo, SHGFIFlags uFlags);
 
         [DllImport(DLL)]
         internal static extern int SHGetImageList(SHILFlags iImageList, ref Guid riid, out ImageList.IImageList ppv);
