@@ -144,7 +144,7 @@ namespace Milaren.Desktop.UpdateService
         /// </summary>
         private void InitializeComponent()
         {
-            this.ServiceName = "Service1";
+            this.ServiceName = "MilarenDesktopUpdateSvc";
         }
 
         #endregion
