@@ -96,12 +96,12 @@ namespace Tests
         [Fact]
         public void EngineCallsReachTheUIHandlerAndReturnItsAnswers()
         {
-            var suffix = NewSuffix();
             var ui = new Handler<SyncToUI.ISync>();
             ui.Answers["showPrompt"] = 3;
             ui.Answers["getStrings"] = new Dictionary<StringID, string> { { StringID.Lock, "Lock" } };
-            using (var server = new UIServer(ui.Proxy, suffix))
-            using (var client = new UIClient(suffix))
+            // Both ends as the UI and the engine make them, with the suffix of the command line (none here).
+            using (var server = new UIServer(ui.Proxy, true))
+            using (var client = new UIClient(true))
             {
                 server.Start();
                 var item = new ItemInfo { Name = "a.txt", PathIds = new List<ItemIdentifier> { Root }, HiddenState = HiddenState.Mixed, Size = 1L << 40 };

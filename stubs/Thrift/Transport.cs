@@ -26,7 +26,6 @@ namespace Thrift.Transport
 
   public abstract class TTransport : IDisposable
   {
-    public abstract bool IsOpen { get; }
     public abstract void Open();
     public abstract void Close();
     public abstract int Read(byte[] buf, int off, int len);
@@ -68,8 +67,6 @@ namespace Thrift.Transport
     }
 
     protected Stream Stream { get; set; }
-
-    public override bool IsOpen => Stream != null;
 
     public override void Open() { }
 

@@ -10,8 +10,5 @@ namespace SyncUIIPC
     {
         public UIServer(SyncToUI.ISync handler, bool useOptionalSuffix)
             : base(Utilities.Utilities.GetUniquePipeName("UIServer", useOptionalSuffix), new SyncToUI.Processor(handler)) { }
-
-        public UIServer(SyncToUI.ISync handler, string pipeSuffix)
-            : base(Utilities.Utilities.GetUniquePipeName("UIServer", pipeSuffix), new SyncToUI.Processor(handler)) { }
     }
 }

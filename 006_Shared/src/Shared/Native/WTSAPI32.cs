@@ -28,14 +28,6 @@ namespace Shared.Native.WTSAPI32
     }
 
     [StructLayout(LayoutKind.Sequential)]
-    internal struct WTS_SESSION_INFO
-    {
-        public uint SessionID;
-        public IntPtr pWinStationName;
-        public WTS_CONNECTSTATE_CLASS State;
-    }
-
-    [StructLayout(LayoutKind.Sequential)]
     internal struct WTS_SESSION_INFO_1W
     {
         public uint ExecEnvId;
@@ -98,9 +90,6 @@ namespace Shared.Native.WTSAPI32
 
         [DllImport(DLL, CharSet = CharSet.Unicode, EntryPoint = "WTSFreeMemoryExW")]
         internal static extern bool WTSFreeMemoryEx(WTS_TYPE_CLASS WTSTypeClass, IntPtr pMemory, uint NumberOfEntries);
-
-        [DllImport(DLL, CharSet = CharSet.Unicode, EntryPoint = "WTSEnumerateSessionsW", SetLastError = true)]
-        internal static extern bool WTSEnumerateSessions(IntPtr hServer, uint Reserved, uint Version, out IntPtr ppSessionInfo, out uint pCount);
 
         [DllImport(DLL, CharSet = CharSet.Unicode, EntryPoint = "WTSQuerySessionInformationW", SetLastError = true)]
         internal static extern bool WTSQuerySessionInformation(IntPtr hServer, uint SessionId, WTS_INFO_CLASS WTSInfoClass, out IntPtr ppBuffer, out uint pBytesReturned);
