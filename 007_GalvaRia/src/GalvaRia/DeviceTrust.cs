@@ -99,7 +99,7 @@ namespace GalvaRia
                 case PostureLoglevel.DEBUG:
                     return Shared.Logger.LogLevel.Debug;
                 case PostureLoglevel.TRACE:
-                    // TRACE output is routed to the Pii level.
+                    // TRACE output is routed to the lowest level, Trace.
                     return Shared.Logger.LogLevel.Trace;
                 default:
                     return Shared.Logger.LogLevel.Warning;
