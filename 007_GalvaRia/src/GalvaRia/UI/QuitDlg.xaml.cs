@@ -47,7 +47,7 @@ namespace GalvaRia.UI
 			try
 			{
 				//Find the scroll of the list view and scroll to the top
-				var border = VisualTreeHelper.GetChild(openFilesListView, 0) as Decorator;
+				var border = VisualTreeHelper.GetChild(openFilesListView.InternalListView, 0) as Decorator;
 				// Relies on the list view's template having a Decorator first child wrapping a
 				// ScrollViewer; a list with no visual children throws ArgumentOutOfRangeException,
 				// handled below.
