@@ -14,28 +14,6 @@ namespace BelleLin
   [Serializable]
   public partial class KnownFolderRedirectionResult : TBase
   {
-    private KnownFolderSyncState _state;
-    private KnownFolderSyncErrorCode _errorCode;
-
-    public KnownFolderSyncState State
-    {
-      get { return _state; }
-      set { __isset.state = true; this._state = value; }
-    }
-
-    public KnownFolderSyncErrorCode ErrorCode
-    {
-      get { return _errorCode; }
-      set { __isset.errorCode = true; this._errorCode = value; }
-    }
-
-    public Isset __isset;
-    [Serializable]
-    public struct Isset {
-      public bool state;
-      public bool errorCode;
-    }
-
     public KnownFolderRedirectionResult() {
     }
 
@@ -51,26 +29,7 @@ namespace BelleLin
           if (field.Type == TType.Stop) {
             break;
           }
-          switch (field.ID)
-          {
-            case 1:
-              if (field.Type == TType.I32) {
-                State = (KnownFolderSyncState)iprot.ReadI32();
-              } else {
-                TProtocolUtil.Skip(iprot, field.Type);
-              }
-              break;
-            case 2:
-              if (field.Type == TType.I32) {
-                ErrorCode = (KnownFolderSyncErrorCode)iprot.ReadI32();
-              } else {
-                TProtocolUtil.Skip(iprot, field.Type);
-              }
-              break;
-            default:
-              TProtocolUtil.Skip(iprot, field.Type);
-              break;
-          }
+          TProtocolUtil.Skip(iprot, field.Type);
           iprot.ReadFieldEnd();
         }
         iprot.ReadStructEnd();
@@ -88,23 +47,6 @@ namespace BelleLin
       {
         TStruct struc = new TStruct("KnownFolderRedirectionResult");
         oprot.WriteStructBegin(struc);
-        TField field = new TField();
-        if (__isset.state) {
-          field.Name = "state";
-          field.Type = TType.I32;
-          field.ID = 1;
-          oprot.WriteFieldBegin(field);
-          oprot.WriteI32((int)State);
-          oprot.WriteFieldEnd();
-        }
-        if (__isset.errorCode) {
-          field.Name = "errorCode";
-          field.Type = TType.I32;
-          field.ID = 2;
-          oprot.WriteFieldBegin(field);
-          oprot.WriteI32((int)ErrorCode);
-          oprot.WriteFieldEnd();
-        }
         oprot.WriteFieldStop();
         oprot.WriteStructEnd();
       }
@@ -112,25 +54,6 @@ namespace BelleLin
       {
         oprot.DecrementRecursionDepth();
       }
-    }
-
-    public override string ToString() {
-      StringBuilder __sb = new StringBuilder("KnownFolderRedirectionResult(");
-      bool __first = true;
-      if (__isset.state) {
-        if(!__first) { __sb.Append(", "); }
-        __first = false;
-        __sb.Append("State: ");
-        __sb.Append(State);
-      }
-      if (__isset.errorCode) {
-        if(!__first) { __sb.Append(", "); }
-        __first = false;
-        __sb.Append("ErrorCode: ");
-        __sb.Append(ErrorCode);
-      }
-      __sb.Append(")");
-      return __sb.ToString();
     }
   }
 }

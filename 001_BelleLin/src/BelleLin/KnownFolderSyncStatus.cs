@@ -14,36 +14,6 @@ namespace BelleLin
   [Serializable]
   public partial class KnownFolderSyncStatus : TBase
   {
-    private KnownFolderSyncState _state;
-    private KnownFolderSyncUnavailableReason _unavailableReason;
-    private KnownFolderSyncErrorCode _errorCode;
-
-    public KnownFolderSyncState State
-    {
-      get { return _state; }
-      set { __isset.state = true; this._state = value; }
-    }
-
-    public KnownFolderSyncUnavailableReason UnavailableReason
-    {
-      get { return _unavailableReason; }
-      set { __isset.unavailableReason = true; this._unavailableReason = value; }
-    }
-
-    public KnownFolderSyncErrorCode ErrorCode
-    {
-      get { return _errorCode; }
-      set { __isset.errorCode = true; this._errorCode = value; }
-    }
-
-    public Isset __isset;
-    [Serializable]
-    public struct Isset {
-      public bool state;
-      public bool unavailableReason;
-      public bool errorCode;
-    }
-
     public KnownFolderSyncStatus() {
     }
 
@@ -59,33 +29,7 @@ namespace BelleLin
           if (field.Type == TType.Stop) {
             break;
           }
-          switch (field.ID)
-          {
-            case 1:
-              if (field.Type == TType.I32) {
-                State = (KnownFolderSyncState)iprot.ReadI32();
-              } else {
-                TProtocolUtil.Skip(iprot, field.Type);
-              }
-              break;
-            case 2:
-              if (field.Type == TType.I32) {
-                UnavailableReason = (KnownFolderSyncUnavailableReason)iprot.ReadI32();
-              } else {
-                TProtocolUtil.Skip(iprot, field.Type);
-              }
-              break;
-            case 3:
-              if (field.Type == TType.I32) {
-                ErrorCode = (KnownFolderSyncErrorCode)iprot.ReadI32();
-              } else {
-                TProtocolUtil.Skip(iprot, field.Type);
-              }
-              break;
-            default:
-              TProtocolUtil.Skip(iprot, field.Type);
-              break;
-          }
+          TProtocolUtil.Skip(iprot, field.Type);
           iprot.ReadFieldEnd();
         }
         iprot.ReadStructEnd();
@@ -103,31 +47,6 @@ namespace BelleLin
       {
         TStruct struc = new TStruct("KnownFolderSyncStatus");
         oprot.WriteStructBegin(struc);
-        TField field = new TField();
-        if (__isset.state) {
-          field.Name = "state";
-          field.Type = TType.I32;
-          field.ID = 1;
-          oprot.WriteFieldBegin(field);
-          oprot.WriteI32((int)State);
-          oprot.WriteFieldEnd();
-        }
-        if (__isset.unavailableReason) {
-          field.Name = "unavailableReason";
-          field.Type = TType.I32;
-          field.ID = 2;
-          oprot.WriteFieldBegin(field);
-          oprot.WriteI32((int)UnavailableReason);
-          oprot.WriteFieldEnd();
-        }
-        if (__isset.errorCode) {
-          field.Name = "errorCode";
-          field.Type = TType.I32;
-          field.ID = 3;
-          oprot.WriteFieldBegin(field);
-          oprot.WriteI32((int)ErrorCode);
-          oprot.WriteFieldEnd();
-        }
         oprot.WriteFieldStop();
         oprot.WriteStructEnd();
       }
@@ -135,31 +54,6 @@ namespace BelleLin
       {
         oprot.DecrementRecursionDepth();
       }
-    }
-
-    public override string ToString() {
-      StringBuilder __sb = new StringBuilder("KnownFolderSyncStatus(");
-      bool __first = true;
-      if (__isset.state) {
-        if(!__first) { __sb.Append(", "); }
-        __first = false;
-        __sb.Append("State: ");
-        __sb.Append(State);
-      }
-      if (__isset.unavailableReason) {
-        if(!__first) { __sb.Append(", "); }
-        __first = false;
-        __sb.Append("UnavailableReason: ");
-        __sb.Append(UnavailableReason);
-      }
-      if (__isset.errorCode) {
-        if(!__first) { __sb.Append(", "); }
-        __first = false;
-        __sb.Append("ErrorCode: ");
-        __sb.Append(ErrorCode);
-      }
-      __sb.Append(")");
-      return __sb.ToString();
     }
   }
 }
