@@ -8,6 +8,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using BelleLin;
 using SyncUIIPC;
@@ -120,6 +122,31 @@ namespace SyncEngine
         public int thumbnail(ItemIdentifier id, int minSize) =>
             Later(NextRequestId(), requestId => ui.ThumbnailResponse(requestId, new byte[0], ThumbnailRequestReturnCode.ErrOther));
 
+        /// <summary>
+        /// The files under the folder that some process holds open: the targets of /proc/&lt;pid&gt;/fd/*
+        /// that lie under it, with the process's name from /proc/&lt;pid&gt;/comm. Without /proc, none.
+        /// </summary>
+        public int openFiles() => Later(NextRequestId(), id =>
+        {
+            var files = new List<OpenFile>();
+            var processes = Directory.Exists("/proc") ? Directory.EnumerateDirectories("/proc").Where(dir => int.TryParse(Path.GetFileName(dir), out _)) : new string[0];
+            foreach (var process in processes)
+            {
+                try
+                {
+                    var appName = File.ReadAllText(Path.Combine(process, "comm")).Trim();
+                    files.AddRange(Directory.EnumerateFileSystemEntries(Path.Combine(process, "fd")).Select(LinkTarget)
+                        .Where(path => path.StartsWith(root + Path.DirectorySeparatorChar) && File.Exists(path))
+                        .Select(path => new OpenFile { SysPath = path, AppName = appName }));
+                }
+                catch (Exception)
+                {
+                    // The process has ended, or its files aren't ours to read.
+                }
+            }
+            ui.OpenFilesResponse(id, files);
+        });
+
         public ItemInfoResult itemInfo(string sysPath)
         {
             var path = Path.GetFullPath(sysPath);
@@ -157,7 +184,6 @@ namespace SyncEngine
         public TransferSnapshot fileTransfers() => Answer(new TransferSnapshot { UploadFiles = new List<Transfer>(), DownloadFiles = new List<Transfer>() });
         public bool hasActiveOnDemandDownloads() => Answer(false);
         public bool hasOpenIWorkSessions() => Answer(false);
-        public int openFiles() => Answer(sync_uiConstants.InvalidRequestId);
         public void showInWebApp(ItemIdentifier itemIdentifier, string itemName) => Asked();
         public void copySharedLink(ItemIdentifier itemIdentifier, string itemName) => Asked();
         public void copySharedLinkForItemsAccessibleViaSharedLinkOnly(string sharedLink, string itemName) => Asked();
@@ -239,6 +265,16 @@ namespace SyncEngine
                 }
             }
             ui.SearchResponse(requestId, new SearchResults { Code = MilarenItemRequestReturnCode.Success, Results = results });
+        }
+
+        [DllImport("libc", SetLastError = true)]
+        private static extern IntPtr readlink(string path, byte[] buffer, IntPtr size);
+
+        private static string LinkTarget(string link)
+        {
+            var buffer = new byte[4096];
+            var length = readlink(link, buffer, (IntPtr)buffer.Length).ToInt64();
+            return length < 0 ? string.Empty : Encoding.UTF8.GetString(buffer, 0, (int)length);
         }
 
         private string PathOf(ItemIdentifier id) => id.Id == RootId ? root : Path.Combine(root, id.Id);
