@@ -37,7 +37,7 @@ namespace GalvaRia.UI
         double currentScaleX = 1.0;
         double currentScaleY = 1.0;
 
-        internal enum ShowReason { Icon, HotKey, Notification, ContextMenu, CfStatusUISearch, CfStatusUITransfers };
+        internal enum ShowReason { Icon, HotKey, Notification, ContextMenu, CfStatusUISearch, CfStatusUITransfers, FromSearchFolderShellMenu, Reserved };
 
         public MainWindow() :
             base(true, true, true)
@@ -170,7 +170,7 @@ namespace GalvaRia.UI
 
                     ForceForeground(true);
 
-                    if (reason == ShowReason.HotKey || reason == ShowReason.CfStatusUISearch)
+                    if (reason == ShowReason.HotKey || reason == ShowReason.CfStatusUISearch || reason == ShowReason.FromSearchFolderShellMenu)
                     {
                         searchButton.IsChecked = true;
                     }
@@ -229,6 +229,10 @@ namespace GalvaRia.UI
                     return "cfstatusuisearch";
                 case ShowReason.CfStatusUITransfers:
                     return "cfstatusuitransfers";
+                case ShowReason.FromSearchFolderShellMenu:
+                    return "fromsearchfoldershellmenu";
+                case ShowReason.Reserved:
+                    return "reserved";
                 default:
                     Shared.Logger.Error($"Bad show ui reason - reason: {reason}");
                     // Every ShowReason needs a case here. A new value without one throws inside

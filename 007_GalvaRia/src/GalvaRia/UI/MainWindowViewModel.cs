@@ -189,7 +189,7 @@ namespace GalvaRia.UI
             // A folder change opens the window first and then reruns the current term against the
             // new folder. The reason depends on whether the change came from the shell menu.
             search.SearchFolderChanged += (searchFolder, fromShell) => {
-                this.MainWindow.ShowUI(fromShell ? MainWindow.ShowReason.ContextMenu : MainWindow.ShowReason.Icon);
+                this.MainWindow.ShowUI(fromShell ? MainWindow.ShowReason.FromSearchFolderShellMenu : MainWindow.ShowReason.Reserved);
                 this.Search(SearchTerm, true);
             };
 
