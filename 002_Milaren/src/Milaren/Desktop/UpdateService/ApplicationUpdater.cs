@@ -445,7 +445,15 @@ namespace Milaren.Desktop.UpdateService
             Logger.Info($"Next timer will fire after: {nextTimerInterval}");
             // The period stays the configured interval. If a callback ever ended without
             // rescheduling, the timer would still fire once per interval.
-            checkForUpdatesTimer.Change( nextTimerInterval, updateInterval );
+            try
+            {
+                checkForUpdatesTimer?.Change( nextTimerInterval, updateInterval );
+            }
+            catch (ObjectDisposedException)
+            {
+                // The timer was disposed by Dispose while a check was running.
+                Logger.Info("Update check timer already disposed - not rescheduling");
+            }
         }
 
         public bool AreMultipleUsersLoggedToMachine()
