@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Milaren.Desktop.UpdateService;
@@ -26,7 +27,9 @@ namespace Tests
                 ""Beta"": { ""version"": ""2.5.150.0"", ""download-url"": ""http://127.0.0.1/beta.msi"" } } }";
 
         readonly HttpListener server = new HttpListener();
+        readonly string url;
         string body;
+        string userAgent;
         int requests;
 
         public UpdateCheckTests()
@@ -34,7 +37,7 @@ namespace Tests
             Metrics.Enabled = false;
             var port = new TcpListener(IPAddress.Loopback, 0);
             port.Start();
-            string url = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/";
+            url = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/";
             port.Stop();
             server.Prefixes.Add(url);
             server.Start();
@@ -56,6 +59,7 @@ namespace Tests
                 {
                     HttpListenerContext context = server.GetContext();
                     Interlocked.Increment(ref requests);
+                    userAgent = context.Request.UserAgent;
                     if (body == null)
                     {
                         context.Response.StatusCode = 404;
@@ -108,6 +112,20 @@ namespace Tests
             Assert.Equal(new Version(2, 5, 128, 0), unknown.Version);
             Assert.Equal("http://127.0.0.1/min.msi", unknown.Url);
             Assert.True(unknown.IsCritical);
+        }
+
+        /// <summary>
+        /// The metrics library posts through this callback with its header list ended by an empty pair.
+        /// </summary>
+        [Fact]
+        public void MetricsPostReachesTheServerWithTheServicesUserAgent()
+        {
+            body = string.Empty;
+            MethodInfo post = typeof(Metrics).GetMethod("PostCallbackImpl", BindingFlags.NonPublic | BindingFlags.Static);
+            var headers = new[] { new Metrics.KeyValuePair { Key = "X-Metrics-Batch", Value = "1" }, new Metrics.KeyValuePair() };
+
+            Assert.Equal(200, post.Invoke(null, new object[] { IntPtr.Zero, url + "metrics", "{}", headers }));
+            Assert.Equal(UserAgent.GetUserAgent(), userAgent);
         }
 
         [Fact]

@@ -445,6 +445,7 @@ namespace Milaren.Desktop.UpdateService
                     var content = new StringContent("data=" + payload, Encoding.UTF8);
                     foreach (var header in headers)
                     {
+                        if (header.Key == null) break;
                         // Any existing value is removed first, so a header from the library
                         // replaces a default instead of being appended to it.
                         if (content.Headers.Contains(header.Key)) content.Headers.Remove(header.Key);
@@ -452,8 +453,8 @@ namespace Milaren.Desktop.UpdateService
                     }
                     // User-agent is set after the library's headers, so it always overrides any
                     // user-agent the library sent.
-                    if (content.Headers.Contains("user-agent")) content.Headers.Remove("user-agent");
-                    content.Headers.Add("user-agent", UserAgent.GetUserAgent());
+                    if (request.Headers.Contains("user-agent")) request.Headers.Remove("user-agent");
+                    request.Headers.TryAddWithoutValidation("user-agent", UserAgent.GetUserAgent());
                     request.Content = content;
 
                     using (var client = new HttpClient())
