@@ -77,20 +77,20 @@ namespace Shared.Native
         /// the layout is sequential.
         /// </summary>
         [StructLayout(LayoutKind.Sequential), ComVisible(true)]
-        internal class IMAGEINFO
+        internal struct IMAGEINFO
         {
-            internal IntPtr hbmImage = IntPtr.Zero;
-            internal IntPtr hbmMask = IntPtr.Zero;
+            internal IntPtr hbmImage;
+            internal IntPtr hbmMask;
 
             [MarshalAs(UnmanagedType.I4)]
-            internal int Unused1 = 0;
+            internal int Unused1;
 
             [MarshalAs(UnmanagedType.I4)]
-            internal int Unused2 = 0;
+            internal int Unused2;
 
             /// <summary>
             /// Embedded inline, not as a pointer, so its size counts toward the layout of this
-            /// class.
+            /// struct.
             /// </summary>
             internal Common.RECT rcImage;
         }
@@ -189,7 +189,7 @@ namespace Shared.Native
                 [In, MarshalAs(UnmanagedType.I4)] int i2,
                 [In, MarshalAs(UnmanagedType.I4)] int dx,
                 [In, MarshalAs(UnmanagedType.I4)] int dy,
-                out Guid riid,
+                [In] ref Guid riid,
                 out IntPtr ppv);
 
             [PreserveSig]
@@ -287,7 +287,7 @@ namespace Shared.Native
             uint GetDragImage(
                 out Common.POINT ppt,
                 out Common.POINT pptHotspot,
-                out Guid riid,
+                [In] ref Guid riid,
                 out IntPtr ppv);
 
             [PreserveSig]
