@@ -73,7 +73,7 @@ namespace Tests
             Assert.True(page.GetFileInfo("StaticContent/index.html").Exists);
 
             var handler = new SylaRioXPlatSchemeHandler("StaticContent/index.html", page, "contextQuery=abc");
-            Assert.Equal("sylarioxplat://localhost/?contextQuery=abc", handler.StartupUri.ToString());
+            Assert.Equal("sylarioxplat://localhost/index.html?contextQuery=abc", handler.StartupUri.ToString());
             Assert.True(handler.IsAllowedNavigation(new Uri("sylarioxplat://localhost/other/page.html")));
             Assert.False(handler.IsAllowedNavigation(new Uri("https://localhost/")));
             Assert.False(handler.IsAllowedNavigation(new Uri("sylarioxplat://elsewhere/")));

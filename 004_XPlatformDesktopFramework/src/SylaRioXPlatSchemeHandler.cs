@@ -47,7 +47,7 @@ namespace XPlatformDesktopFramework
             // The origin carries no path, so every page served by this handler shares one origin.
             Origin = new Uri($"{SchemeName}://{SchemeHost}");
             // A null or empty query leaves the URI without a query part.
-            StartupUri = new UriBuilder(Origin) { Query = startupQuery }.Uri;
+            StartupUri = new UriBuilder(Origin) { Path = Path.GetFileName(startupTarget.Trim().Replace('\\', '/').Trim('/')), Query = startupQuery }.Uri;
         }
 
         /// <summary>
