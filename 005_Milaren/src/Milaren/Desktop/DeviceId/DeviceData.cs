@@ -61,7 +61,7 @@ namespace Milaren.Desktop.DeviceId
       return obj is DeviceData deviceData && string.Equals(this.ComputerSystemProductUUID, deviceData.ComputerSystemProductUUID, StringComparison.OrdinalIgnoreCase);
     }
 
-    public override int GetHashCode() => (unchecked(-1641113734 * -1521134295) + this.Version.GetHashCode()) * -1521134295 + EqualityComparer<string>.Default.GetHashCode(this.ComputerSystemProductUUID);
+    public override int GetHashCode() => this.ComputerSystemProductUUID == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(this.ComputerSystemProductUUID);
 
     public static bool operator ==(DeviceData first, DeviceData second)
     {
