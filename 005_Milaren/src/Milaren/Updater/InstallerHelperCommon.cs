@@ -31,8 +31,7 @@ namespace Milaren.Updater.Common
         }
 
         /// <summary>
-        /// Maps a numeric exit code back to an ErrorCode; any code without a case throws, including
-        /// 8002.
+        /// Maps a numeric exit code back to an ErrorCode; any code without a case throws.
         /// </summary>
         public static ErrorCode Convert(int errorCode)
         {
@@ -43,6 +42,8 @@ namespace Milaren.Updater.Common
                     return ErrorCode.First;
                 case 8001:
                     return ErrorCode.InstallerDoesNotExist;
+                case 8002:
+                    return ErrorCode.ApplicationDoesNotExist;
                 case 8003:
                     return ErrorCode.InstallerInvalidCert;
                 case 8004:
