@@ -81,6 +81,9 @@ namespace Milaren.Updater
 
                         processId = (int)pi.dwProcessId;
 
+                        Shared.Native.Kernel32.NativeMethods.CloseHandle(pi.hThread);
+                        Shared.Native.Kernel32.NativeMethods.CloseHandle(pi.hProcess);
+
                         return true;
                     }
                     else
@@ -166,8 +169,12 @@ namespace Milaren.Updater
 
                 Logger.Info("DuplicateTokenEx failed - error: {0}", error);
 
+                Shared.Native.Kernel32.NativeMethods.CloseHandle(hImpersonationToken);
+
                 return IntPtr.Zero;
             }
+
+            Shared.Native.Kernel32.NativeMethods.CloseHandle(hImpersonationToken);
 
             return hPrimaryToken;
         }
