@@ -214,6 +214,11 @@ namespace Milaren.Updater
                             }
 
                             // Close opened keys
+                            Shared.Native.AdvAPI32.NativeMethods.RegCloseKey(hsubKeyUser);
+                        }
+
+                        if (hKeyUser != IntPtr.Zero)
+                        {
                             Shared.Native.AdvAPI32.NativeMethods.RegCloseKey(hKeyUser);
                         }
                     }
