@@ -36,7 +36,7 @@ namespace GalvaRia
         {
             // The callback runs on a thread-pool thread, so the action is posted to the UI
             // dispatcher.
-            this.Start(() => { SafeUIDispatcher.BeginInvoke(action); });
+            this.Start(action == null ? null : new Action(() => { SafeUIDispatcher.BeginInvoke(action); }));
         }
 
         public void Stop()
