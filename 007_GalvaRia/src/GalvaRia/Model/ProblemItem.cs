@@ -357,8 +357,7 @@ namespace GalvaRia.Model
 
             ID = id;
             // The reasons list may be null or empty. GenerateDescription then falls back to
-            // Reason.Unknown, but IsUploadProblemItem calls Intersect on Reasons and would throw
-            // on a null list when the feature is on.
+            // Reason.Unknown, and IsUploadProblemItem is then false when the feature is on.
             Reasons = reasons;
             FullPath = path;
             HasInfo = true;
@@ -388,7 +387,7 @@ namespace GalvaRia.Model
                 // This is true only for local items with at least one reason in
                 // UploadProblemItemsTypes. It is computed only when the feature is on, so with the
                 // feature off it stays false.
-                IsUploadProblemItem = !IsRemote && Reasons.Intersect(UploadProblemItemsTypes).Any();
+                IsUploadProblemItem = !IsRemote && Reasons != null && Reasons.Intersect(UploadProblemItemsTypes).Any();
             }
             else
             { 
