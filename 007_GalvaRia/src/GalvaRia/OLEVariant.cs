@@ -40,8 +40,15 @@ namespace GalvaRia
         {
             return v.p;
         }
+        [DllImport("oleaut32.dll")]
+        private static extern int VariantClear(IntPtr pvarg);
+
         public void Dispose()
         {
+            if (p != IntPtr.Zero)
+            {
+                VariantClear(p);
+            }
             this.DisposeInternal();
             GC.SuppressFinalize(this);
         }
