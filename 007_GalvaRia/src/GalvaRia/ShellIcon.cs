@@ -153,6 +153,9 @@ namespace GalvaRia
         // the overlay icon needs to be updated or not
         private int overlayIndex = -1;
 
+        // Item, type and size that overlayIndex belongs to
+        private string overlaySource;
+
         /// <summary>
         /// Each property callback lands here, so a refresh runs once per property change. Returns
         /// early until all four values are available.
@@ -233,21 +236,24 @@ namespace GalvaRia
                     // This step is necessary as each time we call SHGetFileInfo with SHGFI_OVERLAYINDEX, directory file icon will reset its
                     // overlay icon to default even you don't specify SHGFI_USEFILEATTRIBUTES. If this icon has already got overlay set, then
                     // we don't need to update again.
-                    if (overlayIndex == overlayIconIndex)
+                    string overlaySourceValue = $"{sourceName}.{itemType}.{iconSize}";
+                    if (overlayIndex == overlayIconIndex && overlaySource == overlaySourceValue)
                     {
                         return;
                     }
                     // Remembered per control, so the same overlay is not redrawn on the next
                     // refresh.
                     overlayIndex = overlayIconIndex;
+                    overlaySource = overlaySourceValue;
                     flag |= IndexToOverlayMask(overlayIconIndex);
                     // remove the overlay
                     iconIndex &= 0xFFFFFF;
                 }
 
-                // The key holds the extension, not the full name, so all items with the same
-                // extension, type, size and overlay share one cached image.
-                string key = $"{extension}.{itemType}.{iconSize}.{overlayIconIndex}";
+                // Without overlays the key holds the extension, not the full name, so all items
+                // with the same extension, type, size and overlay share one cached image. With
+                // overlays the full name is used, as the real item's own icon is queried.
+                string key = $"{(showOverlay ? sourceName : extension)}.{itemType}.{iconSize}.{overlayIconIndex}";
                 ImageSource image = ImageSourceCache.GetImageSource(key);
                 if (null != image)
                 {
