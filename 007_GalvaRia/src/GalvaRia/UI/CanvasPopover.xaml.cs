@@ -147,6 +147,7 @@ namespace GalvaRia.UI
             if (ViewModel.IsFollowup)
             {
                 SetDisplayCompleted();
+                Close();
                 return;
             }
 
