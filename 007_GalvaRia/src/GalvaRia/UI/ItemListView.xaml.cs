@@ -138,6 +138,7 @@ namespace GalvaRia.UI
 				{
 					InternalListView.UpdateLayout();
 					viewportRect = LayoutInformation.GetLayoutSlot(InternalListView);
+					viewportRect.Offset(0, offset);
 					itemContainer = InternalListView.ItemContainerGenerator.ContainerFromIndex(i) as ListViewItem;
 					if (itemContainer == null)
 					{
