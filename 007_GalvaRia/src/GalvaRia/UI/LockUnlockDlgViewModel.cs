@@ -172,8 +172,14 @@ namespace GalvaRia.UI
 		{
 			SafeUIDispatcher.BeginInvoke(() =>
 			{
-				ItemsList.Remove(dialogItem);
+				bool removed = ItemsList.Remove(dialogItem);
 				ShowCloseDialogButton = ItemsList.Count > 1;
+
+				// A flagged row that leaves the list last closes the dialog.
+				if (removed && ItemsList.Count == 0 && dialogItem.IsMarkedForRemoval)
+				{
+					ItemsCollectionEmpty?.Invoke(this, EventArgs.Empty);
+				}
 			});
 		}
 
