@@ -364,8 +364,15 @@ namespace GalvaRia.UI
 
         private async void LogCookiesAsync()
         {
-            List<CoreWebView2Cookie> cookies = await webView.CoreWebView2.CookieManager.GetCookiesAsync(BaseLoginUrl.ToString());
-            Logger.Info("Login cookies: " + BuildCookiesDictionary(cookies).ToDebugString());
+            try
+            {
+                List<CoreWebView2Cookie> cookies = await webView.CoreWebView2.CookieManager.GetCookiesAsync(BaseLoginUrl.ToString());
+                Logger.Info("Login cookies: " + BuildCookiesDictionary(cookies).ToDebugString());
+            }
+            catch (Exception ex)
+            {
+                Logger.LogException(Logger.LogLevel.Error, ex);
+            }
         }
 
         private async void RemoveZCookieAsync()
@@ -432,9 +439,13 @@ namespace GalvaRia.UI
             }
             catch (Exception ex)
             {
-                // Failures here are only logged; no switch to the IE dialog happens from this
-                // path.
+                // Failures here are logged and switch to the IE dialog, unless the initialisation
+                // handler has already started that switch.
                 Logger.LogException(Logger.LogLevel.Error, ex);
+                if (SingletonDialog<LoginDlgEdge>.Active)
+                {
+                    RelaunchToLoginDlgIE(switchReasonException);
+                }
             }
         }
     }
