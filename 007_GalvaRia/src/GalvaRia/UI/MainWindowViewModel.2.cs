@@ -474,6 +474,7 @@ namespace GalvaRia.UI
             catch (Exception e)
             {
                 Shared.Logger.LogException(Shared.Logger.LogLevel.Error, e, $"Waiting for engine raised - process id: {engineProcessId}");
+                engineDiedCancellationTokenSource.Cancel();
             }
 
             // Pending prompts and registered closures are drained after the engine exits and
