@@ -57,6 +57,8 @@ namespace GalvaRia.Util
         {
             AnimatedGIFControl ctrl = source as AnimatedGIFControl;
             Bitmap bmp = e.NewValue as Bitmap;
+            if (ctrl.IsVisible && e.OldValue is Bitmap)
+                ImageAnimator.StopAnimate((Bitmap)e.OldValue, ctrl.OnFrameChanged);
             if (bmp == null)
             {
                 ctrl.Width = 0.0;
@@ -68,6 +70,8 @@ namespace GalvaRia.Util
                 ctrl.Width = bmp.Width;
                 ctrl.Height = bmp.Height;
                 ctrl.Source = ctrl.GetBitmapSource();
+                if (ctrl.IsVisible)
+                    ctrl.StartAnimate();
             }
         }
 
