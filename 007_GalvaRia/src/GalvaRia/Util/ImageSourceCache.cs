@@ -37,6 +37,7 @@ namespace GalvaRia.Util
                 {
                     bmp.Save(unmanagedMemoryStream, ImageFormat.Png);
                 }
+                unmanagedMemoryStream.Position = 0;
                 BitmapImage bitmapImage = new BitmapImage();
                 bitmapImage.BeginInit();
                 bitmapImage.StreamSource = unmanagedMemoryStream;
