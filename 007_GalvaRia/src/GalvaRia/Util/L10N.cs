@@ -324,8 +324,10 @@ namespace GalvaRia.Util
                     // Only the calling thread is changed; threads that already exist keep their
                     // cultures. Formatting culture and UI culture are set together so number
                     // formats and resource lookup use the same language.
-                    Thread.CurrentThread.CurrentCulture = new CultureInfo(locale);
-                    Thread.CurrentThread.CurrentUICulture = new CultureInfo(locale);
+                    // The stored Chinese (Simplified) code is not a culture name, so map it to one.
+                    string cultureName = locale == L10N.ChineseSimplifiedCode ? "zh-CN" : locale;
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo(cultureName);
+                    Thread.CurrentThread.CurrentUICulture = new CultureInfo(cultureName);
                 }
             }
             else
