@@ -9,7 +9,7 @@ namespace GalvaRia.Util {
             p = value;
         }
         public static OLEVariant Create<T>(T value) {
-            IntPtr intPtr = Marshal.AllocHGlobal(16);
+            IntPtr intPtr = Marshal.AllocHGlobal(8 + 2 * IntPtr.Size);
             Marshal.GetNativeVariantForObject((object)value, intPtr);
             return new OLEVariant(intPtr);
         }
