@@ -114,7 +114,10 @@ namespace GalvaRia.Util
             var menuItem = e.OriginalSource as MenuItem;
             var tag = menuItem?.Tag as string;
 
-            System.Windows.Clipboard.SetText(tag);
+            if (tag != null)
+            {
+                System.Windows.Clipboard.SetText(tag);
+            }
         }
 
         /// <summary>

@@ -222,7 +222,12 @@ namespace Shared.UI
         {
             // Tag holds the link's URL, set when the menu item was created.
             var menuItem = e.OriginalSource as MenuItem;
-            Clipboard.SetText(menuItem?.Tag as string);
+            var tag = menuItem?.Tag as string;
+
+            if (tag != null)
+            {
+                Clipboard.SetText(tag);
+            }
         }
     }
 }
