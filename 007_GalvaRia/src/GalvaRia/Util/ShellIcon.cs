@@ -27,6 +27,7 @@ namespace GalvaRia.Util
         {
             base.VisualBitmapScalingMode = BitmapScalingMode.NearestNeighbor;
             base.Stretch = Stretch.Uniform;
+            this.Loaded += (s, e) => this.UpdateImageSource();
         }
 
         /// <summary>
@@ -157,7 +158,15 @@ namespace GalvaRia.Util
         /// </summary>
         private void SetSource(ImageSource img)
         {
-            var ct = PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice;
+            var presentationSource = PresentationSource.FromVisual(this);
+            if (presentationSource?.CompositionTarget == null)
+            {
+                // Not yet presented; the scale is applied when Loaded runs the update again.
+                this.Source = img;
+                return;
+            }
+
+            var ct = presentationSource.CompositionTarget.TransformToDevice;
             var st = new ScaleTransform(1.0 / ct.M11, 1.0 / ct.M22);
             if (st.CanFreeze)
             {
