@@ -137,6 +137,7 @@ namespace GalvaRia.Util
 
         private void OnNavigated(object sender, NavigationEventArgs e)
         {
+            (this.Browser.Document as ICustomDoc)?.SetUIHandler(this);
             if (this.Browser.Document is IOleCommandTarget commandDispatcher)
             {
                 // find dpi (zoom level)
@@ -147,10 +148,8 @@ namespace GalvaRia.Util
                     // Zooms only when the scale is uniform and not 1.
                     if (zoomTransform.M11 == zoomTransform.M22 && zoomTransform.M11 != 1)
                     {
-                        var scale = Math.Pow(zoomTransform.M11, 2);
-                        // The scale is squared and truncated. For example, 1.25 gives 1.5625, so
-                        // 156%, and 1.5 gives 225%.
-                        var zoomPercentage = (int)(scale * 100);
+                        // The scale is used directly, so 1.25 gives 125% and 1.5 gives 150%.
+                        var zoomPercentage = (int)(zoomTransform.M11 * 100);
                         SetZoom(commandDispatcher, zoomPercentage);
                     }
                 }
