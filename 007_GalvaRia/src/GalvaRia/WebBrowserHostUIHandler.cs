@@ -39,7 +39,7 @@ namespace GalvaRia
 
             if (Browser.Document is ICustomDoc iDoc)
             {
-                // The handler is only attached here if a document already exists.
+                // The handler is attached here if a document already exists; OnNavigated attaches it otherwise.
                 iDoc.SetUIHandler(this);
             }
         }
@@ -179,6 +179,11 @@ namespace GalvaRia
 
         private void OnNavigated(object sender, NavigationEventArgs e)
         {
+            if (Browser.Document is ICustomDoc iDoc)
+            {
+                iDoc.SetUIHandler(this);
+            }
+
             /* Convert Whole PresentationSource DPI. */
             var iCommandTarget = Browser.Document as IOleCommandTarget;
             // There is no document to zoom until one has loaded.
@@ -193,8 +198,8 @@ namespace GalvaRia
                 // Zoom is applied only when horizontal and vertical scale match and differ from 1.
                 if (macTransformToDevice.M11 == macTransformToDevice.M22 && macTransformToDevice.M11 != 1.0)
                 {
-                    // The scale is squared, so 1.25 gives 156 after truncation and 1.5 gives 225.
-                    int zoomPercent = (int)(Math.Pow(macTransformToDevice.M11, 2) * 100.0);
+                    // The scale is used directly, so 1.25 gives 125 and 1.5 gives 150.
+                    int zoomPercent = (int)(macTransformToDevice.M11 * 100.0);
                     SetZoom(iCommandTarget, zoomPercent);
                 }
             }
