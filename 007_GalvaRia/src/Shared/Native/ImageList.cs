@@ -106,11 +106,11 @@ namespace Shared.Native
         /// </summary>
         [StructLayout(LayoutKind.Sequential)]
         [ComVisible(true)]
-        internal class IMAGEINFO
+        internal struct IMAGEINFO
         {
-            internal IntPtr hbmImage = IntPtr.Zero;
+            internal IntPtr hbmImage;
 
-            internal IntPtr hbmMask = IntPtr.Zero;
+            internal IntPtr hbmMask;
 
             [MarshalAs(UnmanagedType.I4)]
             internal int Unused1;
@@ -201,8 +201,8 @@ namespace Shared.Native
                 [In, MarshalAs(UnmanagedType.U4)] uint uFlags);
 
             /// <summary>
-            /// The riid here is an out parameter, unlike Clone where the caller supplies it by ref;
-            /// the slot position is what binds it, so the signature shape is kept as it stands.
+            /// The caller supplies riid by ref here, as with Clone;
+            /// the slot position is what binds it, so the method stays where it stands.
             /// </summary>
             [MethodImpl(MethodImplOptions.PreserveSig)]
             [return: MarshalAs(UnmanagedType.U4)]                                                                       // HRESULT
@@ -212,7 +212,7 @@ namespace Shared.Native
                 [In, MarshalAs(UnmanagedType.I4)] int i2,
                 [In, MarshalAs(UnmanagedType.I4)] int dx,
                 [In, MarshalAs(UnmanagedType.I4)] int dy,
-                out Guid riid, out IntPtr ppv);
+                [In] ref Guid riid, out IntPtr ppv);
 
             [MethodImpl(MethodImplOptions.PreserveSig)]
             [return: MarshalAs(UnmanagedType.U4)]                                                                       // HRESULT
@@ -294,7 +294,7 @@ namespace Shared.Native
             uint GetDragImage(
               out Common.POINT ppt,
               out Common.POINT pptHotspot,
-              out Guid riid, out IntPtr ppv);
+              [In] ref Guid riid, out IntPtr ppv);
 
             [MethodImpl(MethodImplOptions.PreserveSig)]
             [return: MarshalAs(UnmanagedType.U4)]                                                                       // HRESULT
