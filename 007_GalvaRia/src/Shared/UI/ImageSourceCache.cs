@@ -50,6 +50,7 @@ namespace Shared.UI
                     bmp.Save(memory, ImageFormat.Png);
                 }
 
+                memory.Position = 0;
                 BitmapImage bitmapimage = new BitmapImage();
                 bitmapimage.BeginInit();
                 bitmapimage.StreamSource = memory;
