@@ -146,13 +146,13 @@ namespace Shared
     /// <summary>
     /// Indeterminate maps to null, so callers can tell it apart from unchecked.
     /// </summary>
-    internal static bool? IsChecked(this AutomationElement checkMilaren)
+    internal static bool? IsChecked(this AutomationElement checkBox)
     {
       try
       {
-        if(checkMilaren.Current.ControlType == ControlType.CheckBox)
+        if(checkBox.Current.ControlType == ControlType.CheckBox)
         {
-          var pattern = checkMilaren.GetCurrentPattern(TogglePattern.Pattern) as TogglePattern;
+          var pattern = checkBox.GetCurrentPattern(TogglePattern.Pattern) as TogglePattern;
           if(pattern.Current.ToggleState == ToggleState.Indeterminate) return null;
           return pattern.Current.ToggleState == ToggleState.On;
         }
@@ -168,13 +168,13 @@ namespace Shared
     /// Returns true only when a toggle was issued. Toggling from indeterminate to reach "true" is
     /// not attempted, and a null request never toggles.
     /// </summary>
-    internal static bool SetChecked(this AutomationElement checkMilaren, bool? check)
+    internal static bool SetChecked(this AutomationElement checkBox, bool? check)
     {
       try
       {
-        if(checkMilaren.Current.ControlType == ControlType.CheckBox)
+        if(checkBox.Current.ControlType == ControlType.CheckBox)
         {
-          var pattern = checkMilaren.GetCurrentPattern(TogglePattern.Pattern) as TogglePattern;
+          var pattern = checkBox.GetCurrentPattern(TogglePattern.Pattern) as TogglePattern;
           if(pattern.Current.ToggleState == ToggleState.On && check == false ||
              pattern.Current.ToggleState == ToggleState.Off && check == true ||
              pattern.Current.ToggleState == ToggleState.Indeterminate && check == false)

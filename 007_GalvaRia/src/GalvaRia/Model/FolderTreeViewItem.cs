@@ -115,7 +115,7 @@ namespace GalvaRia.Model
 
         public ObservableCollectionEx<FolderTreeViewItem> Children { get; private set; }
         /// <summary>
-        /// Pointer to the dashboard so that clicks to the check milaren can report to the
+        /// Pointer to the dashboard so that clicks to the check box can report to the
         /// dashboard for enabled Apply button logic.
         /// </summary>
         internal UI.HideUnhideDashboardViewModel Dashboard { get; set; }

@@ -1805,9 +1805,9 @@ namespace GalvaRia.Properties {
             }
         }
         
-        public static string FeedbackPreserveFilesCheckMilaren {
+        public static string FeedbackPreserveFilesCheckBox {
             get {
-                return ResourceManager.GetString("FeedbackPreserveFilesCheckMilaren", resourceCulture);
+                return ResourceManager.GetString("FeedbackPreserveFilesCheckBox", resourceCulture);
             }
         }
         
@@ -1859,9 +1859,9 @@ namespace GalvaRia.Properties {
             }
         }
         
-        public static string FeedbackSendLogsCheckMilaren {
+        public static string FeedbackSendLogsCheckBox {
             get {
-                return ResourceManager.GetString("FeedbackSendLogsCheckMilaren", resourceCulture);
+                return ResourceManager.GetString("FeedbackSendLogsCheckBox", resourceCulture);
             }
         }
         

@@ -35,7 +35,7 @@ namespace GalvaRia.UI
         public string Version { get; }
 
         /// <summary>
-        /// Closing first means the About milaren and the notices dialog are never open at the same
+        /// Closing first means the About box and the notices dialog are never open at the same
         /// time; the notices dialog is reused if it is already open.
         /// </summary>
         private void OnOpenSourceLinkClicked(object sender, RoutedEventArgs e)

@@ -81,8 +81,8 @@ namespace GalvaRia.UI
                     });
 
                     var resetDlgTitle = GetResetTitle(reason);
-                    var oneClickPreserveText = Resources.FeedbackPreserveFilesCheckMilaren.SafeFormat(Resources.CompanyName);
-                    var sendLogsText = sendLogsEnabled ? Resources.FeedbackSendLogsCheckMilaren.SafeFormat(Resources.CompanyName) : null;
+                    var oneClickPreserveText = Resources.FeedbackPreserveFilesCheckBox.SafeFormat(Resources.CompanyName);
+                    var sendLogsText = sendLogsEnabled ? Resources.FeedbackSendLogsCheckBox.SafeFormat(Resources.CompanyName) : null;
                     var resetButtonText = Resources.FeedbackResetButtonText;
                     // The send-logs checkbox starts checked when logs are enabled; the preserve
                     // checkbox always starts checked.
@@ -125,12 +125,12 @@ namespace GalvaRia.UI
         /// </summary>
         internal static bool ShouldSendLogs(PromptDlg.PromptResult result)
         {
-            return result.Reset ? result.CheckMilaren2 : result.ButtonClicked == SendLogs;
+            return result.Reset ? result.CheckBox2 : result.ButtonClicked == SendLogs;
         }
 
         internal static bool ShouldPreserveUnsyncedItems(PromptDlg.PromptResult result)
         {
-            return result.CheckMilaren1;
+            return result.CheckBox1;
         }
 
         /// <summary>

@@ -47,11 +47,11 @@ namespace GalvaRia.UI
             InitializeComponent();
 
             // Support external hyperlink clicks through parent delegate
-            DescTextMilaren.LinkClickHandler = new RequestNavigateEventHandler(ViewModel.OnLinkClicked);
-            InfoTextMilaren.LinkClickHandler = new RequestNavigateEventHandler(ViewModel.OnLinkClicked);
+            DescTextBox.LinkClickHandler = new RequestNavigateEventHandler(ViewModel.OnLinkClicked);
+            InfoTextBox.LinkClickHandler = new RequestNavigateEventHandler(ViewModel.OnLinkClicked);
 
-            DescTextMilaren.Logger = s => Logger.Info(s);
-            InfoTextMilaren.Logger = s => Logger.Info(s);
+            DescTextBox.Logger = s => Logger.Info(s);
+            InfoTextBox.Logger = s => Logger.Info(s);
 
             // Callbacks
             Loaded += (s, e) =>

@@ -71,7 +71,7 @@ namespace GalvaRia.UI
             // the first dock moves it.
             this.Left = this.Top = -10000;
 
-            DataObject.AddPastingHandler(searchTextMilaren, OnSearchTextMilarenPaste);
+            DataObject.AddPastingHandler(searchTextBox, OnSearchTextBoxPaste);
 
             Shared.Logger.Info("Initializing global hot keys");
             GlobalHotKey.SetUpGlobalHotKey();
@@ -180,7 +180,7 @@ namespace GalvaRia.UI
                         transfersButton.IsChecked = true;
                     }
                     
-                    searchTextMilaren.Focus();
+                    searchTextBox.Focus();
 
                     GalvaRia.Model.IPC.SendCountMetric("native_ui_displayed", 1,
                         GalvaRia.Model.IPC.CreateMetricInputSource(ShowReasonToString(reason)));
@@ -255,9 +255,9 @@ namespace GalvaRia.UI
             ShowUI(ShowReason.Notification);
         }
 
-        private void SearchTextMilaren_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        private void SearchTextBox_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if (sender is TextBox tbSender && tbSender == searchTextMilaren)
+            if (sender is TextBox tbSender && tbSender == searchTextBox)
             {
                 if (e.Key == System.Windows.Input.Key.Down)
                 {
@@ -334,7 +334,7 @@ namespace GalvaRia.UI
             }
         }
 
-        private void OnSearchTextMilarenPaste(object sender, DataObjectPastingEventArgs e)
+        private void OnSearchTextBoxPaste(object sender, DataObjectPastingEventArgs e)
         {
             Shared.Logger.Enter();
 

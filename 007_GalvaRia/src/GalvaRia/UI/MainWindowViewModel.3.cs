@@ -246,7 +246,7 @@ namespace GalvaRia.UI
                     break;
                 case PromptType.CfCleanupFailed:
                     PromptDlg.PromptResult cleanupFailedPromptResult = PromptDlg.Show(Properties.Resources.CfCleanupFailedMessage, Properties.Resources.CfCleanupFailedTitle,
-                        null, StringUtils.SafeFormat(Properties.Resources.FeedbackSendLogsCheckMilaren, Properties.Resources.CompanyName), true,
+                        null, StringUtils.SafeFormat(Properties.Resources.FeedbackSendLogsCheckBox, Properties.Resources.CompanyName), true,
                         null, false, Properties.Resources.OKButton, null, Properties.Resources.TryAgainButton);
 
                     // to handle the Close button being clicked.
@@ -259,7 +259,7 @@ namespace GalvaRia.UI
                         cleanupFailedPromptResponse = "try_again";
                     }
 
-                    IPC.ShowPromptResponse(requestId, cleanupFailedPromptResponse, cleanupFailedPromptResult.CheckMilaren1);
+                    IPC.ShowPromptResponse(requestId, cleanupFailedPromptResponse, cleanupFailedPromptResult.CheckBox1);
                     break;
                 case PromptType.StaleOfficeFile:
                     HandleStaleOfficeFilePrompt(requestId, data);

@@ -570,7 +570,7 @@ namespace GalvaRia.UI
             // The title text is passed as the header.
             PromptDlg.PromptResult result = PromptDlg.Show(
                 msg,
-                checkMilaren1:              Properties.Resources.DontAskAgainCheckbox,
+                checkBox1:              Properties.Resources.DontAskAgainCheckbox,
                 header:                     title,
                 button1:                    Properties.Resources.CancelButton,
                 button2:                    Properties.Resources.OpenPreferencesButton,
@@ -579,18 +579,18 @@ namespace GalvaRia.UI
 
             if (result.ButtonClicked == PromptDlg.PromptResult.Button.Button1)
             {
-                IPC.ShowPromptResponse(requestId, "cancel", result.CheckMilaren1);
+                IPC.ShowPromptResponse(requestId, "cancel", result.CheckBox1);
             }
 
             if (result.ButtonClicked == PromptDlg.PromptResult.Button.DefaultButton)
             {
-                IPC.ShowPromptResponse(requestId, "confirm", result.CheckMilaren1);
+                IPC.ShowPromptResponse(requestId, "confirm", result.CheckBox1);
             }
             
             // Closing the window matches no branch, and no response is sent for this request.
             if (result.ButtonClicked == PromptDlg.PromptResult.Button.Button2)
             {
-                IPC.ShowPromptResponse(requestId, "preferences", result.CheckMilaren1);
+                IPC.ShowPromptResponse(requestId, "preferences", result.CheckBox1);
             }
         }
 
@@ -755,7 +755,7 @@ namespace GalvaRia.UI
         private void OnSearchButtonCommand()
         {
             Logger.Enter();
-            MainWindow?.searchTextMilaren.Focus();
+            MainWindow?.searchTextBox.Focus();
         }
 
         /// <summary>

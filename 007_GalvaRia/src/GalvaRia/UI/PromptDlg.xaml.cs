@@ -40,8 +40,8 @@ namespace GalvaRia.UI
             }
 
             internal Button ButtonClicked;
-            internal bool CheckMilaren1;
-            internal bool CheckMilaren2;
+            internal bool CheckBox1;
+            internal bool CheckBox2;
             internal bool Reset;
             internal bool Logout;
             /// <summary>
@@ -58,8 +58,8 @@ namespace GalvaRia.UI
             internal string Message { get; set; }
             internal string Title { get; set; }
             internal string Header { get; set; }
-            internal string CheckMilaren1 { get; set; }
-            internal string CheckMilaren2 { get; set; }
+            internal string CheckBox1 { get; set; }
+            internal string CheckBox2 { get; set; }
             internal string Button1 { get; set; }
             internal string Button2 { get; set; }
             internal string DefaultButton { get; set; }
@@ -72,8 +72,8 @@ namespace GalvaRia.UI
         internal PromptDlg(string message,
                            string title = null,
                            string header = null,
-                           string checkMilaren1 = null, bool checkMilaren1Checked = false,
-                           string checkMilaren2 = null, bool checkMilaren2Checked = false,
+                           string checkBox1 = null, bool checkBox1Checked = false,
+                           string checkBox2 = null, bool checkBox2Checked = false,
                            string button1 = null, string button2 = null, string defaultButton = null,
                            bool reset = false,
                            bool hideSystemMenu = false,
@@ -85,21 +85,21 @@ namespace GalvaRia.UI
             Result = new PromptResult();
             InitializeComponent();
 
-            // The MessageMilaren control is available only after InitializeComponent, so these
+            // The MessageBox control is available only after InitializeComponent, so these
             // assignments must follow it.
-            MessageMilaren.LinkClickHandler = linkClickHandler;
+            MessageBox.LinkClickHandler = linkClickHandler;
 
             this.reset = reset;
 
-            MessageMilaren.Logger = (s) => Shared.Logger.Info(s);
+            MessageBox.Logger = (s) => Shared.Logger.Info(s);
 
             Title = title ?? GalvaRia.Properties.Resources.ProductName;
             Header = header ?? String.Empty;
             Message = message ?? String.Empty;
-            CheckMilaren1.Content = checkMilaren1 ?? String.Empty;
-            CheckMilaren1.IsChecked = checkMilaren1Checked;
-            CheckMilaren2.Content = checkMilaren2 ?? String.Empty;
-            CheckMilaren2.IsChecked = checkMilaren2Checked;
+            CheckBox1.Content = checkBox1 ?? String.Empty;
+            CheckBox1.IsChecked = checkBox1Checked;
+            CheckBox2.Content = checkBox2 ?? String.Empty;
+            CheckBox2.IsChecked = checkBox2Checked;
             // With no button labels given, only the default button shows OK; once any label is
             // given, unset buttons stay blank and no OK is added.
             if (button1 == null && button2 == null && defaultButton == null)
@@ -174,10 +174,10 @@ namespace GalvaRia.UI
         internal PromptDlg(PromptInfo promptInfo) : this(promptInfo.Message,
                                                          promptInfo.Title,
                                                          header: promptInfo.Header,
-                                                         checkMilaren1: promptInfo.CheckMilaren1,
-                                                         checkMilaren1Checked: false,
-                                                         checkMilaren2: promptInfo.CheckMilaren2,
-                                                         checkMilaren2Checked: false,
+                                                         checkBox1: promptInfo.CheckBox1,
+                                                         checkBox1Checked: false,
+                                                         checkBox2: promptInfo.CheckBox2,
+                                                         checkBox2Checked: false,
                                                          button1: promptInfo.Button1,
                                                          button2: promptInfo.Button2,
                                                          defaultButton: promptInfo.DefaultButton,
@@ -190,7 +190,7 @@ namespace GalvaRia.UI
         internal static string ErrorTitle => StringUtils.SafeFormat(GalvaRia.Properties.Resources.ErrorDlgTitle, GalvaRia.Properties.Resources.ProductName);
 
         internal string Header { set { HeaderText.Text = value; } }
-        internal string Message { set { MessageMilaren.MessageBody = value; } }
+        internal string Message { set { MessageBox.MessageBody = value; } }
 
         /// <summary>
         /// Note that reset and hideSystemMenu are in the opposite order here compared with the
@@ -200,15 +200,15 @@ namespace GalvaRia.UI
         internal static PromptResult Show(string message,
                                           string title = null,
                                           string header = null,
-                                          string checkMilaren1 = null, bool checkMilaren1Checked = false,
-                                          string checkMilaren2 = null, bool checkMilaren2Checked = false,
+                                          string checkBox1 = null, bool checkBox1Checked = false,
+                                          string checkBox2 = null, bool checkBox2Checked = false,
                                           string button1 = null, string button2 = null, string defaultButton = null,
                                           bool hideSystemMenu = false,
                                           bool reset = false,
                                           RequestNavigateEventHandler linkClickHandler = null,
                                           bool stayOnTop = false)
         {
-            PromptDlg promptDlg = new PromptDlg(message, title, header, checkMilaren1, checkMilaren1Checked, checkMilaren2, checkMilaren2Checked, button1, button2, defaultButton, reset, hideSystemMenu, linkClickHandler, stayOnTop);
+            PromptDlg promptDlg = new PromptDlg(message, title, header, checkBox1, checkBox1Checked, checkBox2, checkBox2Checked, button1, button2, defaultButton, reset, hideSystemMenu, linkClickHandler, stayOnTop);
             // Blocks until the dialog closes, so Result is complete when it is returned.
             promptDlg.ShowDialog();
             return promptDlg.Result;
@@ -239,8 +239,8 @@ namespace GalvaRia.UI
         private void OnButton1(object sender, RoutedEventArgs e)
         {
             Result.ButtonClicked = PromptResult.Button.Button1;
-            Result.CheckMilaren1 = CheckMilaren1.IsChecked ?? false;
-            Result.CheckMilaren2 = CheckMilaren2.IsChecked ?? false;
+            Result.CheckBox1 = CheckBox1.IsChecked ?? false;
+            Result.CheckBox2 = CheckBox2.IsChecked ?? false;
             Result.Reset = reset;
             Close();
         }
@@ -248,8 +248,8 @@ namespace GalvaRia.UI
         private void OnButton2(object sender, RoutedEventArgs e)
         {
             Result.ButtonClicked = PromptResult.Button.Button2;
-            Result.CheckMilaren1 = CheckMilaren1.IsChecked ?? false;
-            Result.CheckMilaren2 = CheckMilaren2.IsChecked ?? false;
+            Result.CheckBox1 = CheckBox1.IsChecked ?? false;
+            Result.CheckBox2 = CheckBox2.IsChecked ?? false;
             Result.Reset = reset;
             Close();
         }
@@ -257,8 +257,8 @@ namespace GalvaRia.UI
         private void OnDefaultButton(object sender, RoutedEventArgs e)
         {
             Result.ButtonClicked = PromptResult.Button.DefaultButton;
-            Result.CheckMilaren1 = CheckMilaren1.IsChecked ?? false;
-            Result.CheckMilaren2 = CheckMilaren2.IsChecked ?? false;
+            Result.CheckBox1 = CheckBox1.IsChecked ?? false;
+            Result.CheckBox2 = CheckBox2.IsChecked ?? false;
             Result.Reset = reset;
             Close();
         }

@@ -25,8 +25,8 @@ namespace GalvaRia.UI
                 Button1 = baseInfo.Button1;
                 Button2 = baseInfo.Button2;
                 DefaultButton = baseInfo.DefaultButton;
-                CheckMilaren1 = baseInfo.CheckMilaren1;
-                CheckMilaren2 = baseInfo.CheckMilaren2;
+                CheckBox1 = baseInfo.CheckBox1;
+                CheckBox2 = baseInfo.CheckBox2;
                 Reset = baseInfo.Reset;
                 HideSystemMenu = baseInfo.HideSystemMenu;
                 LinkClickHandler = baseInfo.LinkClickHandler;

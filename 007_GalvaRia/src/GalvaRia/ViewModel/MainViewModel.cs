@@ -370,7 +370,7 @@ namespace GalvaRia.ViewModel
                     if (MainWindow != null)
                     {
                         // Moves the caret to the end of the text now shown in the milaren.
-                        MainWindow.searchTextMilaren.CaretIndex = int.MaxValue;
+                        MainWindow.searchTextBox.CaretIndex = int.MaxValue;
                     }
 
                     lastSearchTerm = value.Name;
@@ -2119,9 +2119,9 @@ namespace GalvaRia.ViewModel
 
             if (MainWindow != null)
             {
-                string searchText = MainWindow.searchTextMilaren.Text;
+                string searchText = MainWindow.searchTextBox.Text;
                 Search(searchText, force: true);
-                MainWindow.searchTextMilaren.Focus();
+                MainWindow.searchTextBox.Focus();
             }
         }
 
@@ -2129,7 +2129,7 @@ namespace GalvaRia.ViewModel
         {
             Logging.Info("MainViewModel.OnSearchFieldEnterCommand");
 
-            string searchText = MainWindow?.searchTextMilaren.Text;
+            string searchText = MainWindow?.searchTextBox.Text;
 
             if (string.IsNullOrEmpty(searchText))
             {

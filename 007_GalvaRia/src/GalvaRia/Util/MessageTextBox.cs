@@ -5,20 +5,20 @@ namespace GalvaRia.Util
     using System.Windows.Navigation;
 
     /// <summary>
-    /// A borderless, read-only RichTextMilaren that renders a message string through PromptParser, with
+    /// A borderless, read-only RichTextBox that renders a message string through PromptParser, with
     /// its hyperlinks left clickable.
     /// </summary>
-    public class MessageTextMilaren : RichTextMilaren
+    public class MessageTextBox : RichTextBox
     {
         /// <summary>
         /// Invoked when a link in the message is clicked.
         /// </summary>
         public System.Windows.Navigation.RequestNavigateEventHandler LinkClickHandler { get; set; }
 
-        public MessageTextMilaren()
+        public MessageTextBox()
         {
             base.IsReadOnly = true;
-            // Without IsDocumentEnabled, hyperlinks inside a read-only RichTextMilaren don't respond
+            // Without IsDocumentEnabled, hyperlinks inside a read-only RichTextBox don't respond
             // to clicks.
             base.IsDocumentEnabled = true;
             base.VerticalScrollBarVisibility = System.Windows.Controls.ScrollBarVisibility.Hidden;
@@ -37,8 +37,8 @@ namespace GalvaRia.Util
         }
 
         /// <summary>
-        /// These getter-only properties hide the base setters. Code holding a MessageTextMilaren can't
-        /// change the constructor's values, but a reference typed as RichTextMilaren still reaches the
+        /// These getter-only properties hide the base setters. Code holding a MessageTextBox can't
+        /// change the constructor's values, but a reference typed as RichTextBox still reaches the
         /// base properties.
         /// </summary>
         public new bool IsReadOnly => base.IsReadOnly;
@@ -57,12 +57,12 @@ namespace GalvaRia.Util
         }
 
         public static readonly DependencyProperty MessageBodyProperty =
-          DependencyProperty.Register("MessageBody", typeof(string), typeof(MessageTextMilaren),
+          DependencyProperty.Register("MessageBody", typeof(string), typeof(MessageTextBox),
             new FrameworkPropertyMetadata(null, OnMessageBodyPropertyChanged));
 
         private static void OnMessageBodyPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            var target = source as MessageTextMilaren;
+            var target = source as MessageTextBox;
             var newValue = e.NewValue as string;
             target.Document.Blocks.Clear();
             // LinkClickHandler is read only when MessageBody changes. It must be set before

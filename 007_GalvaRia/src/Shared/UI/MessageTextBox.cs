@@ -7,12 +7,12 @@ namespace Shared.UI
 {
     /// <summary>
     /// Read-only rich text milaren that renders MessageBody through PromptParser. The `new` getters
-    /// hide the base setters, so assigning them through a MessageTextMilaren reference does not
+    /// hide the base setters, so assigning them through a MessageTextBox reference does not
     /// compile.
     /// </summary>
-    public class MessageTextMilaren : RichTextBox
+    public class MessageTextBox : RichTextBox
     {
-        public static readonly DependencyProperty MessageBodyProperty = DependencyProperty.Register("MessageBody", typeof(string), typeof(MessageTextMilaren),
+        public static readonly DependencyProperty MessageBodyProperty = DependencyProperty.Register("MessageBody", typeof(string), typeof(MessageTextBox),
             new FrameworkPropertyMetadata(null, OnMessageBodyPropertyChanged));
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace Shared.UI
         public RequestNavigateEventHandler LinkClickHandler { get; set; }
         public Action<string> Logger { get; set; }
 
-        public MessageTextMilaren()
+        public MessageTextBox()
         {
             base.IsReadOnly = true;
             base.IsDocumentEnabled = true;
@@ -55,17 +55,17 @@ namespace Shared.UI
 
         private static void OnMessageBodyPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            var textMilaren = source as MessageTextMilaren;
+            var textBox = source as MessageTextBox;
 
             string messageBody = e.NewValue as string;
             // A null body leaves the previous document in place instead of clearing it.
             if (messageBody != null)
             {
-                textMilaren.Document.Blocks.Clear();
-                textMilaren.Document.Blocks.Add(PromptParser.ParseParagraph(
+                textBox.Document.Blocks.Clear();
+                textBox.Document.Blocks.Add(PromptParser.ParseParagraph(
                     message: messageBody,
-                    handler: textMilaren.LinkClickHandler,
-                    logger: textMilaren.Logger));
+                    handler: textBox.LinkClickHandler,
+                    logger: textBox.Logger));
             }
         }
     }
