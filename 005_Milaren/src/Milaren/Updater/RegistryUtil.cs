@@ -194,8 +194,8 @@ namespace Milaren.Updater
                         // Open the HKEY_CURRENT_USER
                         IntPtr hKeyUser = IntPtr.Zero;
                         IntPtr hsubKeyUser = IntPtr.Zero;
-                        if (Shared.Native.AdvAPI32.NativeMethods.RegOpenCurrentUser(131097, out hKeyUser) == 0 &&
-                            Shared.Native.AdvAPI32.NativeMethods.RegOpenKeyEx(hKeyUser, RegistrySubKey, 0, 131097, out hsubKeyUser) == 0)
+                        if (Shared.Native.AdvAPI32.NativeMethods.RegOpenCurrentUser(Shared.Native.AdvAPI32.REGSAM.KEY_READ, out hKeyUser) == 0 &&
+                            Shared.Native.AdvAPI32.NativeMethods.RegOpenKeyEx(hKeyUser, RegistrySubKey, 0, Shared.Native.AdvAPI32.REGSAM.KEY_READ, out hsubKeyUser) == 0)
                         {
                             // Get value length
                             uint type = 0;

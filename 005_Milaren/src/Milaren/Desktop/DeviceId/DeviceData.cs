@@ -22,10 +22,10 @@ namespace Milaren.Desktop.DeviceId
     {
       using (MemoryStream memoryStream = new MemoryStream())
       {
-        new DataContractJsonSerializer(typeof (DeviceData)).WriteObject((Stream) memoryStream, (object) this);
+        new DataContractJsonSerializer(typeof (DeviceData)).WriteObject(memoryStream, this);
         // Rewinds the stream so the reader starts at the written JSON rather than at its end.
         memoryStream.Position = 0L;
-        using (StreamReader streamReader = new StreamReader((Stream) memoryStream))
+        using (StreamReader streamReader = new StreamReader(memoryStream))
           return streamReader.ReadToEnd();
       }
     }
@@ -42,7 +42,7 @@ namespace Milaren.Desktop.DeviceId
         jsonSerializerSettings.UseSimpleDictionaryFormat = true;
         DataContractJsonSerializer jsonSerializer = new DataContractJsonSerializer(typeof (DeviceData), jsonSerializerSettings);
         using (MemoryStream memoryStream = new MemoryStream(Encoding.UTF8.GetBytes(jsonData)))
-          return jsonSerializer.ReadObject((Stream) memoryStream) as DeviceData;
+          return jsonSerializer.ReadObject(memoryStream) as DeviceData;
       }
       catch (Exception)
       {
@@ -55,7 +55,7 @@ namespace Milaren.Desktop.DeviceId
     {
       if (obj == null)
         return false;
-      if (object.ReferenceEquals((object) this, obj))
+      if (object.ReferenceEquals(this, obj))
         return true;
       // UUIDs compare ignoring case, and Version takes no part in equality.
       return obj is DeviceData deviceData && string.Equals(this.ComputerSystemProductUUID, deviceData.ComputerSystemProductUUID, StringComparison.OrdinalIgnoreCase);
@@ -68,7 +68,7 @@ namespace Milaren.Desktop.DeviceId
       // The cast to object avoids calling this operator again; two nulls compare equal.
       if ((object) first == null)
         return (object) second == null;
-      return first.Equals((object) second);
+      return first.Equals(second);
     }
 
     public static bool operator !=(DeviceData first, DeviceData second) => !(first == second);

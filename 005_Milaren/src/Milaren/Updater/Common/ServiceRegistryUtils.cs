@@ -27,7 +27,7 @@ namespace Milaren.Updater.Common
 
     private static bool GetCurrentUserRegistryValue(string name, out object result)
     {
-      result = (object) null;
+      result = null;
       bool currentUserRegistryValue = false;
       // Any exception is swallowed, so callers only ever see false and then the default value.
       try
@@ -52,7 +52,7 @@ namespace Milaren.Updater.Common
       uint sessionId,
       out object result)
     {
-      result = (object) null;
+      result = null;
       IntPtr duplicateTokenHandle = IntPtr.Zero;
       IntPtr hKeyCurrentUser = IntPtr.Zero;
       IntPtr phkResult = IntPtr.Zero;
@@ -66,19 +66,19 @@ namespace Milaren.Updater.Common
         // this scope.
         using (WindowsIdentity.Impersonate(duplicateTokenHandle))
         {
-          if ((long) RegOpenCurrentUser(REGSAM.KEY_READ, out hKeyCurrentUser) == 0L && RegOpenKeyEx(hKeyCurrentUser, RegistrySubKey, 0U, REGSAM.KEY_READ, out phkResult) == 0)
+          if (RegOpenCurrentUser(REGSAM.KEY_READ, out hKeyCurrentUser) == 0 && RegOpenKeyEx(hKeyCurrentUser, RegistrySubKey, 0U, REGSAM.KEY_READ, out phkResult) == 0)
           {
             uint lpType = 0;
             uint lpcbData = 0;
             // This first call passes a null buffer and only reports the needed size, in bytes,
             // through lpcbData.
-            if (RegQueryValueEx(phkResult, name, IntPtr.Zero, out lpType, (StringBuilder) null, ref lpcbData) == 0)
+            if (RegQueryValueEx(phkResult, name, IntPtr.Zero, out lpType, null, ref lpcbData) == 0)
             {
               // lpcbData counts bytes, so the capacity is at least the number of characters
               // needed.
               StringBuilder builder = new StringBuilder((int) lpcbData);
               if (RegQueryValueEx(phkResult, name, IntPtr.Zero, out lpType, builder, ref lpcbData) == 0)
-                result = (object) builder.ToString();
+                result = builder.ToString();
             }
           }
         }
@@ -99,7 +99,7 @@ namespace Milaren.Updater.Common
 
     private static bool GetAnyActiveUserRegistryValue(string name, out object result)
     {
-      result = (object) null;
+      result = null;
       foreach (uint activeSessionsId in SessionUtil.GetActiveSessionsIds())
       {
         if (ServiceRegistryUtils.GetRegistryValueFromSession(name, activeSessionsId, out result) && result != null)
