@@ -428,7 +428,7 @@ namespace GalvaRia.UI
                 var userDataFolder = Path.Combine(Utilities.Utilities.GetDataFolder(), $"{Path.GetFileName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName)}.WebView2");
                 var environment = await CoreWebView2Environment.CreateAsync(null, userDataFolder, options);
 
-                // Bug 8238: WebView2 initialization recreates CoreWebView2InitializationCompleted event handler, ensure EnsureCoreWebView2Async is finished before setting Navigated event handler
+                // WebView2 initialization recreates CoreWebView2InitializationCompleted event handler, ensure EnsureCoreWebView2Async is finished before setting Navigated event handler
                 await webView.EnsureCoreWebView2Async(environment);
 
                 Uri launchedUrl = Url;

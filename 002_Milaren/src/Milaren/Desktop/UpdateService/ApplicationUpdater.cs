@@ -385,8 +385,8 @@ namespace Milaren.Desktop.UpdateService
         private void CheckForUpdatesTimerCallback( object state )
         {
             // The timer is pushed out a full day before the check runs. A slow check therefore
-            // cannot overlap another tick, and line 393 replaces this with the real schedule when
-            // the check ends.
+            // cannot overlap another tick, and the ScheduleNextUpdateCheck call at the end replaces
+            // this with the real schedule when the check ends.
             Logger.Info("Pausing update checks for 1 day");
             ScheduleNextUpdateCheck(ScheduleTimerType.Delay);
             // Any result except an allowed Retry resets the retry counter and goes back to the
@@ -584,8 +584,9 @@ namespace Milaren.Desktop.UpdateService
                 }
 
                 // Clearing the folder removes any earlier installer of the same name, which lets
-                // File.Move at line 549 succeed. The placeholder file is kept because line 167
-                // uses it to choose between locking the folder down and recreating it.
+                // the File.Move below succeed. The placeholder file is kept because
+                // LockDownOrRecreateInstallerDirectory uses it to choose between locking the folder
+                // down and recreating it.
                 ClearInstallersDirectory();
 
                 // download the new file to a temporary location
@@ -656,8 +657,8 @@ namespace Milaren.Desktop.UpdateService
 
                     Metrics.Record("UpdateDownloadInvalidCert", updatePackage.MetricsData);
                     
-                    // An installer that fails the signature check is deleted. The cache test at
-                    // line 527 then fails, and the retry downloads it again.
+                    // An installer that fails the signature check is deleted. The cache check above
+                    // then fails, and the retry downloads it again.
                     File.Delete(securePath);
                     return UpdateResult.Retry;
                 }
