@@ -53,8 +53,8 @@ namespace Milaren.Updater.Common
 				}
 			}
 			// Pointer size gives the process bitness: 4 bytes gives 32bit and 8 bytes gives 64bit.
-			int num = IntPtr.Size * 8;
-			return string.Format("{0}/{1}bit", environmentVariable, num);
+			int bits = IntPtr.Size * 8;
+			return string.Format("{0}/{1}bit", environmentVariable, bits);
 		}
 	}
 }
