@@ -261,7 +261,7 @@ namespace GalvaRia.UI
             {
                 if (e.Key == System.Windows.Input.Key.Down)
                 {
-                    // Arrow keys move the result selection while focus stays in the search milaren.
+                    // Arrow keys move the result selection while focus stays in the search box.
                     // The index is kept within 0 to Count - 1. Other keys pass through to the text
                     // milaren.
                     if (searchResultListView.InternalListView.SelectedIndex < searchResultListView.InternalListView.Items.Count - 1)
@@ -349,7 +349,7 @@ namespace GalvaRia.UI
                 text = text.Trim();
                 Shared.Logger.Info("new: " + text);
 
-                // The replacement holds only the cleaned text, so the milaren cannot pick up any other
+                // The replacement holds only the cleaned text, so the box cannot pick up any other
                 // format from the original clipboard data.
                 DataObject dataObject = new DataObject();
                 dataObject.SetData(System.Windows.DataFormats.Text, text);

@@ -570,7 +570,7 @@ namespace GalvaRia.UI
             // The title text is passed as the header.
             PromptDlg.PromptResult result = PromptDlg.Show(
                 msg,
-                checkBox1:              Properties.Resources.DontAskAgainCheckbox,
+                checkBox1:                  Properties.Resources.DontAskAgainCheckbox,
                 header:                     title,
                 button1:                    Properties.Resources.CancelButton,
                 button2:                    Properties.Resources.OpenPreferencesButton,

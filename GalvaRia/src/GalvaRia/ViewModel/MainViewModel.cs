@@ -369,7 +369,7 @@ namespace GalvaRia.ViewModel
                     OnPropertyChanged("SearchTerm");
                     if (MainWindow != null)
                     {
-                        // Moves the caret to the end of the text now shown in the milaren.
+                        // Moves the caret to the end of the text now shown in the box.
                         MainWindow.searchTextBox.CaretIndex = int.MaxValue;
                     }
 

@@ -6,7 +6,7 @@ using System.Windows.Navigation;
 namespace Shared.UI
 {
     /// <summary>
-    /// Read-only rich text milaren that renders MessageBody through PromptParser. The `new` getters
+    /// Read-only rich text box that renders MessageBody through PromptParser. The `new` getters
     /// hide the base setters, so assigning them through a MessageTextBox reference does not
     /// compile.
     /// </summary>
