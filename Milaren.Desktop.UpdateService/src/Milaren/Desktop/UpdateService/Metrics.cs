@@ -451,9 +451,8 @@ namespace Milaren.Desktop.UpdateService
                         if (content.Headers.Contains(header.Key)) content.Headers.Remove(header.Key);
                         content.Headers.Add(header.Key, header.Value);
                     }
-                    // User-agent is set after the library's headers, so it always overrides any
-                    // user-agent the library sent.
-                    if (request.Headers.Contains("user-agent")) request.Headers.Remove("user-agent");
+                    // User-agent is a request header, so it goes on the request rather than with the
+                    // library's content headers.
                     request.Headers.TryAddWithoutValidation("user-agent", UserAgent.GetUserAgent());
                     request.Content = content;
 
