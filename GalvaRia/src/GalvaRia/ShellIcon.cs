@@ -217,9 +217,10 @@ namespace GalvaRia
 
                 Guid imageListGuid = new Guid("46EB5926-582E-4017-9FDF-E8998DAA0950");
                 IImageList iImageList;
-                // The IconSizeType value is passed straight through as the image list selector, so
-                // the enum values must match the shell's image list constants.
-                if (Shared.Native.Shell32.NativeMethods.SHGetImageList((SHILFlags)iconSize, ref imageListGuid, out iImageList) != 0 || iImageList == null)
+                // Large reads the jumbo list that MediumLarge draws at half size. Any other
+                // IconSizeType value is passed straight through as the image list selector, so
+                // those enum values must match the shell's image list constants.
+                if (Shared.Native.Shell32.NativeMethods.SHGetImageList(iconSize == IconSizeType.Large ? SHILFlags.SHIL_JUMBO : (SHILFlags)iconSize, ref imageListGuid, out iImageList) != 0 || iImageList == null)
                 {
                     return;
                 }
@@ -403,7 +404,7 @@ namespace GalvaRia
             /// <summary>
             /// Large icon size
             /// </summary>
-            Large = 4,
+            Large = 5,
         }
     }
 }
