@@ -71,5 +71,20 @@ namespace Tests
             viewModel.SetComplete();
             Assert.True(viewModel.Complete);
         }
+
+        [Fact]
+        public void OnlyTheLogoutThatOffersToKeepUnsyncedFilesSaysTheyCanBeKept()
+        {
+            GalvaRia.Model.EngineFeatures.Features = new GalvaRia.Model.EngineFeatures();
+            // The constructor's open-file list needs WPF, which Mono lacks; the texts don't.
+            var viewModel = (QuitDlgViewModel)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(QuitDlgViewModel));
+            viewModel.QuitAction = QuitDlgViewModel.QuitActionType.PreserveAndLogout;
+            Assert.NotEmpty(viewModel.Confirmation);
+            var preserveMessage = viewModel.Message;
+
+            viewModel.QuitAction = QuitDlgViewModel.QuitActionType.Logout;
+            Assert.Empty(viewModel.Confirmation);
+            Assert.NotEqual(preserveMessage, viewModel.Message);
+        }
     }
 }

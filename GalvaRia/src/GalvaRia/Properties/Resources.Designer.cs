@@ -2741,6 +2741,12 @@ namespace GalvaRia.Properties {
             }
         }
         
+        public static string LogoutDlgMessage {
+            get {
+                return ResourceManager.GetString("LogoutDlgMessage", resourceCulture);
+            }
+        }
+        
         public static string LogoutDlgMessageCF {
             get {
                 return ResourceManager.GetString("LogoutDlgMessageCF", resourceCulture);

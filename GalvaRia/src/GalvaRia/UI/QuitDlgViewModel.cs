@@ -241,7 +241,8 @@ namespace GalvaRia.UI
                 // uninstall always use the same text.
                 bool cfEnabled = EngineFeatures.Features.CFEnabled;
                 string quitMessage = cfEnabled ? Resources.QuitDlgMessageCF : Resources.QuitDlgMessage;
-                string logoutMessage = cfEnabled ? Resources.LogoutDlgMessageCF : Resources.LogoutDlgPreserveMessage;
+                string logoutMessage = cfEnabled ? Resources.LogoutDlgMessageCF : Resources.LogoutDlgMessage;
+                string preserveMessage = cfEnabled ? Resources.LogoutDlgMessageCF : Resources.LogoutDlgPreserveMessage;
                 string updateMessage = cfEnabled ? Resources.UpdateDlgMessageCF : Resources.UpdateDlgMessage;
                 // None has no case, so switching to it leaves the previous texts in place and only
                 // raises the QuitAction change.
@@ -283,7 +284,7 @@ namespace GalvaRia.UI
                 case QuitActionType.PreserveAndLogout:
                     Title = StringUtils.SafeFormat(Resources.LogOutDlgTitle, Resources.ProductName);
                     Header = StringUtils.SafeFormat(Resources.LogoutDlgHeader, Resources.ProductName);
-                    Message = StringUtils.SafeFormat(logoutMessage, Resources.ServiceName);
+                    Message = StringUtils.SafeFormat(preserveMessage, Resources.ServiceName);
 
                     OpenFilesDescription = Resources.LogoutDlgOpenFilesDescription;
                     Confirmation = Resources.LogoutDlgPreserveConfirmation;
